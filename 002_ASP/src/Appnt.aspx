@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="Appnt.aspx.cs" Inherits="Appnt" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="Appnt.aspx.cs" Inherits="Appnt" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="EditTask.aspx.cs" Inherits="EditTask" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="EditTask.aspx.cs" Inherits="EditTask" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

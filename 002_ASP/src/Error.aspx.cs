@@ -9,14 +9,8 @@ using ZenreTix.MobileMail;
 /// There is no Page_Init here calling InitAccountInfo or InitService, so this page renders without
 /// connecting to the Exchange service.
 /// </summary>
-public class Error : PageBaseS, IRequiresSessionState
+public partial class Error : PageBaseS, IRequiresSessionState
 {
-    protected HtmlHead Head1;
-    protected Literal LiteralError;
-    protected Literal LiteralHeader;
-    protected Literal LiteralArchive;
-    protected Literal LiteralCommand;
-    protected Literal LiteralFooter;
 
     protected void Page_Load(object sender, EventArgs e)
     {

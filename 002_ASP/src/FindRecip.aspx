@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="FindRecip.aspx.cs" Inherits="FindRecip" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="FindRecip.aspx.cs" Inherits="FindRecip" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

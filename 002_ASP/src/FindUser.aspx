@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="FindUser.aspx.cs" Inherits="FindUser" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="FindUser.aspx.cs" Inherits="FindUser" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="NewAppnt.aspx.cs" Inherits="NewAppnt" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="NewAppnt.aspx.cs" Inherits="NewAppnt" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

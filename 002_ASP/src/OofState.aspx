@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="OofState.aspx.cs" Inherits="OofState" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OofState.aspx.cs" Inherits="OofState" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

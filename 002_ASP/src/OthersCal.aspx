@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="OthersCal.aspx.cs" Inherits="OthersCal" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OthersCal.aspx.cs" Inherits="OthersCal" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="SendResponse.aspx.cs" Inherits="SendResponse" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="SendResponse.aspx.cs" Inherits="SendResponse" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using ZenreTix.MobileMail;
 
 public partial class Default : ZenreTix.MobileMail.PageBaseS
 {
@@ -99,7 +100,7 @@ public partial class Default : ZenreTix.MobileMail.PageBaseS
     _session.Password = password;
     _session.MailBoxServer = infoMaster.MailboxServer;
 
-    Response.Redirect(GenerateAbsoluteUrl(firstPageUrl) + "?p=" + _session.EncodePageType(PageTypeEnum.Login));
+    Response.Redirect(GenerateAbsoluteUrl(firstPageUrl) + "?p=" + _session.EncodePageType(PageTypeEnum.PageTypeEnumUnreadInbox));
   }
 
   protected void Page_Load(object sender, EventArgs e)
@@ -116,7 +117,7 @@ public partial class Default : ZenreTix.MobileMail.PageBaseS
       // The password value read here is discarded; only the user ID is echoed back into the form.
       GetFormString("pass");
  
-      if (GetFormInt("cmd") == (int)ButtonType.Login)
+      if (GetFormInt("cmd") == CMD_LOGIN)
       {
         login(out errorMessage);
       }

@@ -64,7 +64,7 @@ namespace ZenreTix.MobileMail {
                     _session.PageType = (PageTypeEnum)pagetypevalue;
                 }
             }
-            if (_session.PageType == PageTypeEnum.PageTypeEnumNone) {
+            if (_session.PageType == PageTypeEnum.PageTypeEnumUnknown) {
                 Response.Redirect(GenerateAbsoluteUrl("Error.aspx") + "?p=" + UrlDefaultParameter + "&code=3");
             }
 

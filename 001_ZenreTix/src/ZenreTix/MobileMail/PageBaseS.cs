@@ -97,7 +97,7 @@ namespace ZenreTix.MobileMail
                 }
             }
 
-            if (_session.PageType == PageTypeEnum.PageTypeEnumNone)
+            if (_session.PageType == PageTypeEnum.PageTypeEnumUnknown)
             {
                 Response.Redirect(GenerateAbsoluteUrl("Error.aspx") + "?p=" + UrlDefaultParameter + "&code=3");
             }
