@@ -19,8 +19,8 @@ nohup fastcgi-mono-server4 /applications=/MobileMail:"$site" /socket=tcp:127.0.0
 echo $! > "$run/fastcgi.pid"
 sed -e "s#@RUN@#$run#g" -e "s#@SITE@#$top#g" "$top/hosting/nginx.conf" > "$run/nginx.conf"
 nginx -c "$run/nginx.conf" -p "$run" -g 'daemon on;'
-for i in $(seq 1 60); do
-    curl -s -o /dev/null "http://127.0.0.1:8080/MobileMail/Error.aspx" && break
+for i in $(seq 1 120); do
+    [ "$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8080/MobileMail/Error.aspx)" = 200 ] && break
     sleep 1
 done
 echo "serving http://127.0.0.1:8080/MobileMail/Default.aspx"
