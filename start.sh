@@ -7,7 +7,7 @@ top=$(cd "$(dirname "$0")" && pwd)
 run=$top/run
 site=$top/002_ASP/src
 mkdir -p "$run"
-stop() { [ -f "$run/$1.pid" ] && kill "$(cat "$run/$1.pid")" 2>/dev/null; rm -f "$run/$1.pid"; }
+stop() { [ -f "$run/$1.pid" ] && kill "$(cat "$run/$1.pid")" 2>/dev/null || true; rm -f "$run/$1.pid"; }
 if [ "$1" = stop ]; then
     stop nginx; stop fastcgi; bash "$top/stubs/ldap/start.sh" stop; exit 0
 fi
@@ -15,7 +15,7 @@ bash "$top/stubs/ldap/start.sh"
 [ -f "$site/bin/MobileMail.dll" ] || dotnet build "$top/002_ASP/MobileMail.csproj" -v q
 stop nginx; stop fastcgi
 export MONO_IOMAP=all
-nohup fastcgi-mono-server4 /applications=/MobileMail:"$site" /socket=tcp:127.0.0.1:9001 > "$run/fastcgi.log" 2>&1 &
+setsid nohup fastcgi-mono-server4 /applications=/MobileMail:"$site" /socket=tcp:127.0.0.1:9001 > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 sed -e "s#@RUN@#$run#g" -e "s#@SITE@#$top#g" "$top/hosting/nginx.conf" > "$run/nginx.conf"
 nginx -c "$run/nginx.conf" -p "$run" -g 'daemon on;'

@@ -12,6 +12,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using Microsoft.Exchange.WebServices.Data;
 using ZenreTix.MobileMail;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -130,14 +131,32 @@ public static class Harness
         return page.Response.RedirectLocation;
     }
 
-    /// <summary>The <c>p</c> parameter as the login builds it for a signed-in user.</summary>
-    public static string Param(string user, string password, PageTypeEnum pageType)
+    /// <summary>
+    /// The <c>p</c> parameter as the login builds it for a signed-in user (password: the name and
+    /// "123", as seeded), with a selected item or folder as the pages pass it on.
+    /// </summary>
+    public static string P(string user, PageTypeEnum type, string uid = "", string folder = "", string password = null)
+    {
+        var s = new SessionParam { UserName = user, Password = password ?? user + "123", MailBoxServer = "EXCH01" };
+        return s.Encode(uid, folder, "", 0, type);
+    }
+
+    public static SessionParam Decode(string p)
     {
         var s = new SessionParam();
-        s.UserName = user;
-        s.Password = password;
-        s.MailBoxServer = "EXCH01";
-        return s.EncodePageType(pageType);
+        Xunit.Assert.True(s.Decode(p));
+        return s;
+    }
+
+    /// <summary>The stand-in server as the user's mailbox sees it, for checking what a job changed.</summary>
+    public static ExchangeService Mailbox(string user)
+    {
+        return new ExchangeService(ExchangeVersion.Exchange2010) { Credentials = new System.Net.NetworkCredential(user, "") };
+    }
+
+    public static string Unique(string what)
+    {
+        return what + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
     }
 
     public static object Get(object o, string field)
