@@ -84,9 +84,9 @@ public partial class FindRecip : ZenreTix.MobileMail.PageBaseS
 		// The service returns at most maxItemCount items and sets overItem when more matched. A
 		// null result means the lookup failed.
 		if (isGlobal == false)
-			items = _srv.FindContactsList(findText, findType, maxItemCount, true, out overItem);
+			items = _srv.FindContactsList(findText, findType, maxItemCount, true, ref overItem);
 		else
-			items = _srv.FindGlobalContactsList(findText, findType, maxItemCount, true, out overItem);
+			items = _srv.FindGlobalContactsList(findText, findType, maxItemCount, true, ref overItem);
 
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();
 		sb.Append("<list>");

@@ -50,7 +50,7 @@ public partial class Inbox : PageBaseS
     protected void Page_Load(object sender, EventArgs e)
     {
         // メッセージの件数を取得
-        _bUnreadOnly = (_session.PageType == PageTypeEnum.Unread);
+        _bUnreadOnly = (_session.PageType == PageTypeEnum.PageTypeEnumUnreadInbox);
         _messageCount = _srv.GetMailMessageCount(_session.FolderName, _bUnreadOnly);
 
         // コントロールの初期化
@@ -153,11 +153,11 @@ public partial class Inbox : PageBaseS
         sb.Append("<p class=\"btn\">");
         if (_bUnreadOnly)
         {
-            sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">&nbsp;全件&nbsp;</a></p>", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.AllMail)));
+            sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">&nbsp;全件&nbsp;</a></p>", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumFullInbox)));
         }
         else
         {
-            sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">&nbsp;未読&nbsp;</a></p>", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Unread)));
+            sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">&nbsp;未読&nbsp;</a></p>", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         }
         sb.Append("</div>");
         sb.Append("</div>");
@@ -193,7 +193,7 @@ public partial class Inbox : PageBaseS
 
         // メールコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"MailFolders.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.MailFolder)));
+        sb.Append(string.Format("<a href=\"MailFolders.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumMailBox)));
         sb.Append("<img src=\"images/EmailFolderButton.jpg\" width=\"42\" height=\"42\" /><div>フォルダ</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -208,21 +208,21 @@ public partial class Inbox : PageBaseS
 
         // タスクコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Notes)));
+        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         // 連絡先コマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Recipient)));
+        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         sb.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         // メモコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Notes)));
+        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         sb.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         sb.Append("</a>");
         sb.Append("</div>");

@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Text;
 
 using ZenreTix.MobileMail;
-using LogFramework;
 
 public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequiresSessionState
 {

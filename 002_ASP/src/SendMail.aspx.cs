@@ -209,7 +209,7 @@ public class SendMail : PageBaseS, IRequiresSessionState
         {
             sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}\">", UrlFullParameter));
         }
-        else if (_session.PageType == PageTypeEnum.Contact)
+        else if (_session.PageType == PageTypeEnum.PageTypeEnumContacts)
         {
             sb.Append(string.Format("<a href=\"Contact.aspx?p={0}\">", UrlFullParameter));
         }
@@ -277,6 +277,7 @@ public class SendMail : PageBaseS, IRequiresSessionState
                         }
                     }
                 }
+                mail.isShowCC = mail.cc != string.Empty;
             }
             mail.subject = "Re:" + message.Subject;
             if (isQuote)

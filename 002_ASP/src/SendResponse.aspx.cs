@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using ZenreTix.MobileMail;
 
 public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
 {
@@ -22,7 +23,7 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
 
       // Only the send button posts this command; any other post just redraws the form with the
       // values entered.
-      if (cmd == (int)ButtonType.Response)
+      if (cmd == CMD_SEND)
       {
         //メール送信
         mailSend();
@@ -91,7 +92,7 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
 
     str.Append("<div class=\"button\">");
     str.Append("<div class=\"buttonCmd\">");
-    str.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendResponse.aspx{0}',{1})\">送信</a></p>", GetQueryParamString(), (int)ButtonType.Response));
+    str.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendResponse.aspx{0}',{1})\">送信</a></p>", GetQueryParamString(), CMD_SEND));
     str.Append("</div>");
     str.Append("</div>");
 

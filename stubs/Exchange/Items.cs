@@ -210,7 +210,7 @@ namespace Microsoft.Exchange.WebServices.Data
         internal bool Changed;
 
         public MessageBody() { }
-        internal MessageBody(BodyType type, string text) { this.type = type; this.text = text; }
+        public MessageBody(BodyType type, string text) { this.type = type; this.text = text; }
 
         public BodyType BodyType { get => type; set { type = value; Changed = true; } }
         public string Text { get => text; set { text = value; Changed = true; } }

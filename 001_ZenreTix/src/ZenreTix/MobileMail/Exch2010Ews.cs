@@ -1506,10 +1506,10 @@ namespace ZenreTix.MobileMail
                         message.Attachments = attachments.ToArray();
                     }
                 }
-                else
+                else if (emailMessage is MeetingRequest)
                 {
-                    // The cast succeeds only when the bound item really is a MeetingRequest. Any
-                    // other item type throws into the catch, and the method returns null.
+                    // Only a meeting request carries the meeting's time and location here. A
+                    // meeting response or cancellation opens without them.
                     MeetingRequest meetingRequest = (MeetingRequest)emailMessage;
 
                     message.Loction = meetingRequest.Location;
@@ -1705,7 +1705,7 @@ namespace ZenreTix.MobileMail
 
             EmailMessage message = new EmailMessage(_service);
             message.Subject = NormalizeString(subject);
-            message.Body = NormalizeString(textBody);
+            message.Body = new MessageBody(BodyType.Text, NormalizeString(textBody));
 
             foreach (string set in sendto)
             {

@@ -452,7 +452,7 @@ namespace ZenreTix.MobileMail
             {
                 return null;
             }
-            return this._cdo.FindGlobalContactsList(findText, findType, maxCount, withEmail, ref hasNext).ToArray();
+            return this._cdo.FindGlobalContactsList(findText, findType, maxCount, withEmail, ref hasNext)?.ToArray();
         }
 
         public LDAPAccountInfo[] FindLdapUserList(string findText, int findType, int maxCount, ref bool hasNext)
@@ -621,5 +621,14 @@ namespace ZenreTix.MobileMail
         PageTypeEnumTasks = 8,
         PageTypeEnumUnknown = 0,
         PageTypeEnumUnreadInbox = 1
+    }
+
+    public enum TaskStatusItem
+    {
+        NotStarted = 0,
+        InProgress = 1,
+        Completed = 2,
+        WaitingOnOther = 3,
+        Deferred = 4
     }
 }
