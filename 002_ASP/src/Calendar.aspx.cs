@@ -72,7 +72,7 @@ public class Calendar : PageBaseS
         // データ取得
         int nMaxCount = ApplicationUtility.GetConfigMaxItemCount();
         // Only the Past view passes true here. The Current view always passes false.
-        bool showAllEvent = ((this._calendarType == CalendarTypeEnum.Past) ? true : false);
+        bool showAllEvent = ((this._calendarType == CalendarTypeEnum.CalendarTypeEnumPastList) ? true : false);
         bool isOver = false;
         DateTime startDate;
         DateTime endDate;
@@ -80,14 +80,14 @@ public class Calendar : PageBaseS
         // Every branch requests up to twice the configured maximum item count, starting at index
         // 0. If _calendarType matches none of these branches, items stays null. The header then
         // omits the prev/next buttons, and LiteralArchive keeps whatever text it already had.
-        if (_calendarType == CalendarTypeEnum.Day)
+        if (_calendarType == CalendarTypeEnum.CalendarTypeEnumDay)
         {
             startDate = _targetDate;
             endDate = _targetDate.AddDays(1);
             items = _srv.GetAppointmentList(startDate, endDate, showAllEvent, 0, nMaxCount * 2, ref isOver);
             LiteralArchive.Text = GenArchiveDay(items);
         }
-        else if (_calendarType == CalendarTypeEnum.Week)
+        else if (_calendarType == CalendarTypeEnum.CalendarTypeEnumWeek)
         {
             // Shifts the week to start on Monday. Example: a Sunday target gives wd 6, so
             // startDate is the Monday six days earlier. A Wednesday gives wd 2.
@@ -105,14 +105,14 @@ public class Calendar : PageBaseS
             items = _srv.GetAppointmentList(startDate, endDate, showAllEvent, 0, nMaxCount * 2, ref isOver);
             LiteralArchive.Text = GenArchiveList(items, startDate, endDate);
         }
-        else if (_calendarType == CalendarTypeEnum.Current)
+        else if (_calendarType == CalendarTypeEnum.CalendarTypeEnumFutureList)
         {
             startDate = DateTime.Today;
             endDate = startDate.AddDays(32);    // 未来は一ヶ月程度ずつ表示
             items = _srv.GetAppointmentList(startDate, endDate, false, 0, nMaxCount * 2, ref isOver);
             LiteralArchive.Text = GenArchiveList(items, startDate, endDate);
         }
-        else if (_calendarType == CalendarTypeEnum.Past)
+        else if (_calendarType == CalendarTypeEnum.CalendarTypeEnumPastList)
         {
             startDate = DateTime.Today.AddDays(-30);    // 過去は降順表示なので、１か月分ずつ取得
             endDate = DateTime.Today;
@@ -141,9 +141,9 @@ public class Calendar : PageBaseS
         string title = "";
         switch (_calendarType)
         {
-            case CalendarTypeEnum.Day: title = "日予定"; break;
-            case CalendarTypeEnum.Week: title = "週予定"; break;
-            case CalendarTypeEnum.Past: title = "過去予定表"; break;
+            case CalendarTypeEnum.CalendarTypeEnumDay: title = "日予定"; break;
+            case CalendarTypeEnum.CalendarTypeEnumWeek: title = "週予定"; break;
+            case CalendarTypeEnum.CalendarTypeEnumPastList: title = "過去予定表"; break;
             default: title = "現在予定表"; break;
         }
         StringBuilder sb = new StringBuilder();
@@ -154,7 +154,7 @@ public class Calendar : PageBaseS
         // then offered.
         if (items != null) // エラー表示時、ナビゲーションボタンを表示しない。
         {
-            if (_calendarType == CalendarTypeEnum.Day)
+            if (_calendarType == CalendarTypeEnum.CalendarTypeEnumDay)
             {
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
@@ -162,45 +162,45 @@ public class Calendar : PageBaseS
                 // Day navigation moves by one day. Week navigation below moves by seven days from
                 // the target date, not from the week start. Each link re-encodes the view type and
                 // date into the p parameter, which Page_Init decodes again.
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＜</a>", _session.EncodeDateFind(CalendarTypeEnum.Day, _targetDate.AddDays(-1))));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＜</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumDay, _targetDate.AddDays(-1))));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
                 sb.Append("<p class=\"btn\">");
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">当日</a>", _session.EncodeDateFind(CalendarTypeEnum.Day, DateTime.Today)));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">当日</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumDay, DateTime.Today)));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
                 sb.Append("<p class=\"btn\">");
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＞</a>", _session.EncodeDateFind(CalendarTypeEnum.Day, _targetDate.AddDays(1))));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＞</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumDay, _targetDate.AddDays(1))));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
             }
-            else if (_calendarType == CalendarTypeEnum.Week)
+            else if (_calendarType == CalendarTypeEnum.CalendarTypeEnumWeek)
             {
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
                 sb.Append("<p class=\"btn\">");
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＜</a>", _session.EncodeDateFind(CalendarTypeEnum.Week, _targetDate.AddDays(-7))));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＜</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumWeek, _targetDate.AddDays(-7))));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
                 sb.Append("<p class=\"btn\">");
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">当週</a>", _session.EncodeDateFind(CalendarTypeEnum.Week, DateTime.Today)));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">当週</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumWeek, DateTime.Today)));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonNavi\">");
                 sb.Append("<p class=\"btn\">");
-                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＞</a>", _session.EncodeDateFind(CalendarTypeEnum.Week, _targetDate.AddDays(7))));
+                sb.Append(string.Format("<a href=\"Calendar.aspx?p={0}\">＞</a>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumWeek, _targetDate.AddDays(7))));
                 sb.Append("</p>");
                 sb.Append("</div>");
                 sb.Append("</div>");
@@ -237,7 +237,7 @@ public class Calendar : PageBaseS
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Inbox)));
+        sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         sb.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -249,19 +249,19 @@ public class Calendar : PageBaseS
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Task)));
+        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Contact)));
+        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         sb.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Note)));
+        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         sb.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -506,37 +506,37 @@ public class Calendar : PageBaseS
         StringBuilder sb = new StringBuilder();
         sb.Append("<cmd>");
         sb.Append("<div class=\"body\">");
-        if (_calendarType != CalendarTypeEnum.Day)
+        if (_calendarType != CalendarTypeEnum.CalendarTypeEnumDay)
         {
             sb.Append("<div class=\"button\">");
             sb.Append("<div class=\"buttonCmd\">");
-            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">日表示</a></p>", _session.EncodeDateFind(CalendarTypeEnum.Day, DateTime.Today)));
+            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">日表示</a></p>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumDay, DateTime.Today)));
             sb.Append("</div>");
             sb.Append("</div>");
         }
-        if (_calendarType != CalendarTypeEnum.Week)
+        if (_calendarType != CalendarTypeEnum.CalendarTypeEnumWeek)
         {
             sb.Append("<div class=\"button\">");
             sb.Append("<div class=\"buttonCmd\">");
-            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">週表示</a></p>", _session.EncodeDateFind(CalendarTypeEnum.Week, DateTime.Today)));
+            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">週表示</a></p>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumWeek, DateTime.Today)));
             sb.Append("</div>");
             sb.Append("</div>");
         }
-        if (_calendarType != CalendarTypeEnum.Current)
+        if (_calendarType != CalendarTypeEnum.CalendarTypeEnumFutureList)
         {
             sb.Append("<div class=\"button\">");
             sb.Append("<div class=\"buttonCmd\">");
             // The Current and Past links carry the target date. The Day and Week links always
             // reset to today.
-            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">現在予定</a></p>", _session.EncodeDateFind(CalendarTypeEnum.Current, _targetDate)));
+            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">現在予定</a></p>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumFutureList, _targetDate)));
             sb.Append("</div>");
             sb.Append("</div>");
         }
-        if (_calendarType != CalendarTypeEnum.Past)
+        if (_calendarType != CalendarTypeEnum.CalendarTypeEnumPastList)
         {
             sb.Append("<div class=\"button\">");
             sb.Append("<div class=\"buttonCmd\">");
-            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">過去予定</a></p>", _session.EncodeDateFind(CalendarTypeEnum.Past, _targetDate)));
+            sb.Append(string.Format("<p class=\"btn\"><a href=\"Calendar.aspx?p={0}\">過去予定</a></p>", _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumPastList, _targetDate)));
             sb.Append("</div>");
             sb.Append("</div>");
         }

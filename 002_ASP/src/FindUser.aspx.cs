@@ -49,7 +49,7 @@ public partial class FindUser : PageBaseS
             // CMD取得
             int cmd = base.GetFormInt("cmd");
             // 実行ボタン
-            if (cmd == (int)CmdEnum.Exc)
+            if (cmd == (int)CMD_FIND)
             {
                 type = base.GetFormInt("DDSelItem");
                 text = base.GetFormString("TextFind");
@@ -116,7 +116,7 @@ public partial class FindUser : PageBaseS
 
         // メールコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Unread)));
+        sb.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         sb.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -130,21 +130,21 @@ public partial class FindUser : PageBaseS
 
         // タスクコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.AllTasks)));
+        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         // 会社コマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Recipient)));
+        sb.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         sb.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         // メモコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.Notes)));
+        sb.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         sb.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -240,7 +240,7 @@ public partial class FindUser : PageBaseS
                 sb.Append("<div class=\"label\" style=\"padding-left:2px\">");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonCmd\">");
-                sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindUser.aspx{0}',{1})\">検 索</a></p>", GetQueryParamString(), (int)CmdEnum.Exc));
+                sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindUser.aspx{0}',{1})\">検 索</a></p>", GetQueryParamString(), (int)CMD_FIND));
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("</div>");
@@ -264,7 +264,7 @@ public partial class FindUser : PageBaseS
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)CmdEnum.Exc));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)CMD_FIND));
         sb.Append("</div>");
         sb.Append("</div>");
 
@@ -273,7 +273,7 @@ public partial class FindUser : PageBaseS
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)CmdEnum.gExc));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)CMD_FINDG));
         sb.Append("</div>");
         sb.Append("</div>");
 

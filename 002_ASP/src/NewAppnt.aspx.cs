@@ -155,7 +155,7 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
         }
 
         // 作成後は作成した場所に移動
-        Response.Redirect(GenerateAbsoluteUrl("Calendar.aspx") + "?p=" + _session.EncodeDateFind(CalendarTypeEnum.Day, item.StartTime.Date));
+        Response.Redirect(GenerateAbsoluteUrl("Calendar.aspx") + "?p=" + _session.EncodeDateFind(CalendarTypeEnum.CalendarTypeEnumDay, item.StartTime.Date));
     }
 
 

@@ -45,7 +45,7 @@ public partial class OthersCal : PageBaseS
     protected void Page_Load(object sender, EventArgs e)
     {
         // 過去情報か？
-        bool old = _session.PageType == PageTypeEnum.OtherOld;
+        bool old = _session.PageType == PageTypeEnum.PageTypeEnumOtherPastCalendar;
 
         // 読み込み情報
         DateTime stdDate = DateTime.Today;
@@ -99,14 +99,14 @@ public partial class OthersCal : PageBaseS
         // 取得データがなければボタンを表示しない
         if (items != null)
         {
-            if (_session.PageType == PageTypeEnum.OtherOld)
+            if (_session.PageType == PageTypeEnum.PageTypeEnumOtherPastCalendar)
             {
                 html.Append(@"<div class=""button"">");
                 html.Append(@"<div class=""buttonNavi"">");
                 html.Append(@"<p class=""btn"">");
                 html.Append(String.Format(@"<a href=""OthersCal.aspx?p={0}&f={1}"">現在予定</a>",
                                             UrlFullParameter,
-                                            GetPageTypeValue(PageTypeEnum.OtherCalendar)));
+                                            GetPageTypeValue(PageTypeEnum.PageTypeEnumOtherCalendar)));
                 html.Append(@"</p>");
                 html.Append(@"</div>");
                 html.Append(@"</div>");
@@ -118,7 +118,7 @@ public partial class OthersCal : PageBaseS
                 html.Append(@"<p class=""btn"">");
                 html.Append(String.Format(@"<a href=""OthersCal.aspx?p={0}&f={1}"">過去予定</a>",
                                             UrlFullParameter,
-                                            GetPageTypeValue(PageTypeEnum.OtherOld)));
+                                            GetPageTypeValue(PageTypeEnum.PageTypeEnumOtherPastCalendar)));
                 html.Append(@"</p>");
                 html.Append(@"</div>");
                 html.Append(@"</div>");
@@ -149,7 +149,7 @@ public partial class OthersCal : PageBaseS
 
         html.Append(String.Format(@"<a href=""Inbox.aspx?p={0}&f={1}"">",
                                     UrlDefaultParameter,
-                                    GetPageTypeValue(PageTypeEnum.Inbox)));
+                                    GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         html.Append(@"<img src=""images/EmailButton.jpg"" width=""42"" height=""42"" /><div>メール</div>");
         html.Append(@"</a>");
 
@@ -166,21 +166,21 @@ public partial class OthersCal : PageBaseS
         html.Append(@"<div class=""button"">");
         html.Append(String.Format(@"<a href=""Tasks.aspx?p={0}&f={1}"">",
                                     UrlDefaultParameter,
-                                    GetPageTypeValue(PageTypeEnum.Task)));
+                                    GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         html.Append(@"<img src=""images/btn-todo-passive.gif"" width=""42"" height=""42"" /><div>仕事</div>");
         html.Append(@"</a>");
         html.Append(@"</div>");
         html.Append(@"<div class=""button"">");
         html.Append(String.Format(@"<a href=""Contacts.aspx?p={0}&f={1}"">",
                                     UrlDefaultParameter,
-                                    GetPageTypeValue(PageTypeEnum.Contacts)));
+                                    GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         html.Append(@"<img src=""images/CompanyButton.jpg"" width=""42"" height=""42"" /><div>連絡先</div>");
         html.Append(@"</a>");
         html.Append(@"</div>");
         html.Append(@"<div class=""button"">");
         html.Append(String.Format(@"<a href=""Notes.aspx?p={0}&f={1}"">",
                                     UrlDefaultParameter,
-                                    GetPageTypeValue(PageTypeEnum.Notes)));
+                                    GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         html.Append(@"<img src=""images/btn-note-passive.png"" width=""42"" height=""42"" /><div>メモ</div>");
         html.Append(@"</a>");
         html.Append(@"</div>");

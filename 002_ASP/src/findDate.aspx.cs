@@ -53,7 +53,7 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
                     DateTime targetDate = new DateTime(year, month, day);
                     // On success the user leaves for the day view of the chosen date, and nothing
                     // below runs for this request.
-                    Response.Redirect(String.Format("Calendar.aspx?p={0}", _session.EncodeDateFind(ZenreTix.MobileMail.CalendarTypeEnum.CalendarTypeDay, targetDate)));
+                    Response.Redirect(String.Format("Calendar.aspx?p={0}", _session.EncodeDateFind(ZenreTix.MobileMail.CalendarTypeEnum.CalendarTypeEnumDay, targetDate)));
                 } catch (ArgumentException) {
                     // The page then renders again with the error shown above the pickers.
                     LiteralError.Text = "<div class=\"err\">正しい日付を設定してください。</div>";
@@ -93,7 +93,7 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
     /// These initializers run when the page object is constructed, before Page_Init may overwrite
     /// them.
     /// </summary>
-    protected ZenreTix.MobileMail.CalendarTypeEnum _calendarType = ZenreTix.MobileMail.CalendarTypeEnum.CalendarTypeDay;
+    protected ZenreTix.MobileMail.CalendarTypeEnum _calendarType = ZenreTix.MobileMail.CalendarTypeEnum.CalendarTypeEnumDay;
     protected DateTime _targetDate = DateTime.Today;
 
     protected string GenArchive(System.DateTime date) {
@@ -115,7 +115,7 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
 	        sb.Append("</div>");
 	        sb.Append("<div class=\"button\">");
 	        sb.Append("<div class=\"buttonNavi\">");
-	        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindDate.aspx{0}',{1})\">&nbsp;検索&nbsp;</a></p>", GetQueryParamString(), (int)EventCmd.FindDate));
+	        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindDate.aspx{0}',{1})\">&nbsp;検索&nbsp;</a></p>", GetQueryParamString(), (int)CMD_FIND));
             sb.Append("</div>");
             sb.Append("</div>");
         sb.Append("</div>");
@@ -131,14 +131,14 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)EventCmd.FindRecip/*連絡先から検索*/));
+        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)CMD_FIND/*連絡先から検索*/));
         sb.Append("</div>");
         sb.Append("</div>");
         sb.Append("<div class=\"sep\">");
         sb.Append("</div>");
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)EventCmd.FindRecipGlobal/*グローバル連絡帳から検索*/));
+        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)CMD_FINDG/*グローバル連絡帳から検索*/));
         sb.Append("</div>");
         sb.Append("</div>");
 

@@ -461,7 +461,7 @@ namespace ZenreTix.MobileMail
             {
                 return null;
             }
-            return this._cdo.FindLdapUserList(findText, findType, maxCount, ref hasNext).ToArray();
+            return this._cdo.FindLdapUserList(findText, findType, maxCount, ref hasNext)?.ToArray();
         }
 
         public TaskItem[] GetTaskList(int startPos, int readCount, ref bool hasNext)
