@@ -89,7 +89,7 @@ public partial class Contact : PageBaseS
         // Each module link carries its page type in "f" so the list page knows which module it
         // serves.
         s.Append( String.Format( "<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter,
-            GetPageTypeValue( PageTypeEnum.Mail ) ) );
+            GetPageTypeValue( PageTypeEnum.PageTypeEnumUnreadInbox ) ) );
         s.Append( "<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>" );
         s.Append( "</a>" );
         s.Append( "</div>" );
@@ -105,21 +105,21 @@ public partial class Contact : PageBaseS
         // 仕事・ToDo
         s.Append( "<div class=\"button\">" );
         s.Append( String.Format( "<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter,
-            GetPageTypeValue( PageTypeEnum.Todo ) ) );
+            GetPageTypeValue( PageTypeEnum.PageTypeEnumTasks ) ) );
         s.Append( "<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>" );
         s.Append( "</a>" );
         s.Append( "</div>" );
         // 連絡先
         s.Append( "<div class=\"button\">" );
         s.Append( String.Format( "<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter,
-            GetPageTypeValue( PageTypeEnum.Contact ) ) );
+            GetPageTypeValue( PageTypeEnum.PageTypeEnumContacts ) ) );
         s.Append( "<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>" );
         s.Append( "</a>" );
         s.Append( "</div>" );
         // Memo
         s.Append( "<div class=\"button\">" );
         s.Append( String.Format( "<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter,
-            GetPageTypeValue( PageTypeEnum.Memo ) ) );
+            GetPageTypeValue( PageTypeEnum.PageTypeEnumNotes ) ) );
         s.Append( "<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>" );
         s.Append( "</a>" );
         s.Append( "</div>" );

@@ -6,17 +6,9 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using ZenreTix.MobileMail;
 
-public class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
+public partial class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
 {
     #region Controls
-
-    protected HtmlHead Head1;
-    protected Literal LiteralHeader;
-    protected Literal LiteralNavigator;
-    protected Literal LiteralArchive;
-    protected Literal LiteralCommand;
-    protected Literal LiteralList;
-    protected Literal LiteralFooter;
 
     #endregion
 
@@ -64,7 +56,7 @@ public class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
         else
         {
             int cmd = base.GetFormInt("cmd");
-            if (cmd == (int)CmdNameEnum.Find)
+            if (cmd == CMD_FIND)
             {
                 findType = base.GetFormInt("DDSelItem");
                 findText = base.GetFormString("TextFind");
@@ -121,7 +113,7 @@ public class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Inbox)));
+        data.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         data.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         data.Append("</a>");
         data.Append("</div>");
@@ -133,19 +125,19 @@ public class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Task)));
+        data.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         data.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         data.Append("</a>");
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Contact)));
+        data.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         data.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         data.Append("</a>");
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Note)));
+        data.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         data.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         data.Append("</a>");
         data.Append("</div>");
@@ -251,7 +243,7 @@ public class Contacts : PageBaseS, System.Web.SessionState.IRequiresSessionState
         data.Append("<div class=\"button\">");
 
         data.Append("<div class=\"buttonCmd\">");
-        data.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('Contacts.aspx{0}',{1})\">検 索</a></p>", base.GetQueryParamString(), (int)CmdNameEnum.Find));
+        data.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('Contacts.aspx{0}',{1})\">検 索</a></p>", base.GetQueryParamString(), CMD_FIND));
         data.Append("</div>");
 
         data.Append("</div>");

@@ -112,7 +112,7 @@ public class Note : PageBaseS, System.Web.SessionState.IRequiresSessionState
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Inbox)));
+        data.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox)));
         data.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         data.Append("</a>");
         data.Append("</div>");
@@ -124,19 +124,19 @@ public class Note : PageBaseS, System.Web.SessionState.IRequiresSessionState
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Task)));
+        data.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         data.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         data.Append("</a>");
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Contact)));
+        data.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts)));
         data.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         data.Append("</a>");
         data.Append("</div>");
 
         data.Append("<div class=\"button\">");
-        data.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.Note)));
+        data.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", this.UrlDefaultParameter, this.GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
         data.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         data.Append("</a>");
         data.Append("</div>");

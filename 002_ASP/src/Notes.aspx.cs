@@ -112,7 +112,7 @@ public partial class Notes : PageBaseS
 
         // メール
         sb.Append("<div class=\"button\">");
-		sb.Append("<a href=\"Inbox.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.Inbox) + "\">");
+		sb.Append("<a href=\"Inbox.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.PageTypeEnumUnreadInbox) + "\">");
 		sb.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
 		sb.Append("</a>");
 		sb.Append("</div>");
@@ -126,21 +126,21 @@ public partial class Notes : PageBaseS
 
 		// 仕事
 		sb.Append("<div class=\"button\">");
-		sb.Append("<a href=\"Tasks.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.Task) + "\">");
+		sb.Append("<a href=\"Tasks.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks) + "\">");
 		sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
 		sb.Append("</a>");
 		sb.Append("</div>");
 
 		// 連絡先
 		sb.Append("<div class=\"button\">");
-		sb.Append("<a href=\"Contacts.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.Contact) + "\">");
+		sb.Append("<a href=\"Contacts.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.PageTypeEnumContacts) + "\">");
 		sb.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
 		sb.Append("</a>");
 		sb.Append("</div>");
 
 		// メモ
 		sb.Append("<div class=\"button\">");
-		sb.Append("<a href=\"Notes.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.Note) + "\">");
+		sb.Append("<a href=\"Notes.aspx?p=" + this.UrlDefaultParameter + "&f=" + this.GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes) + "\">");
 		sb.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
 		sb.Append("</a>");
 		sb.Append("</div>");

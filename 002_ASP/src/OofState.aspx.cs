@@ -71,7 +71,7 @@ public partial class OofState : ZenreTix.MobileMail.PageBaseS
         htmlSB.Append("<div class=\"button\">");
         // The Calendar link carries a date-search parameter built from the configured default view
         // and today. The other links carry UrlDefaultParameter plus a page-type value.
-        htmlSB.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Folder)));
+        htmlSB.Append(string.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumUnreadInbox)));
         htmlSB.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         htmlSB.Append("</a>");
         htmlSB.Append("</div>");
@@ -83,19 +83,19 @@ public partial class OofState : ZenreTix.MobileMail.PageBaseS
         htmlSB.Append("</div>");
 
         htmlSB.Append("<div class=\"button\">");
-        htmlSB.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Task)));
+        htmlSB.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumTasks)));
         htmlSB.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         htmlSB.Append("</a>");
         htmlSB.Append("</div>");
 
         htmlSB.Append("<div class=\"button\">");
-        htmlSB.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Contact)));
+        htmlSB.Append(string.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumContacts)));
         htmlSB.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         htmlSB.Append("</a>");
         htmlSB.Append("</div>");
 
         htmlSB.Append("<div class=\"button\">");
-        htmlSB.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.BinaryData)));
+        htmlSB.Append(string.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumNotes)));
         htmlSB.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         htmlSB.Append("</a>");
         htmlSB.Append("</div>");

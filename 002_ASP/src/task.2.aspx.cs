@@ -1,13 +1,6 @@
 using System;
 
-public class Tasks : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequiresSessionState {
-    protected System.Web.UI.HtmlControls.HtmlHead Head1;
-    protected System.Web.UI.WebControls.Literal LiteralHeader;
-    protected System.Web.UI.WebControls.Literal LiteralNavigator;
-    protected System.Web.UI.WebControls.Literal LiteralError;
-    protected System.Web.UI.WebControls.Literal LiteralArchive;
-    protected System.Web.UI.WebControls.Literal LiteralCommand;
-    protected System.Web.UI.WebControls.Literal LiteralFooter;
+public partial class Tasks : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequiresSessionState {
 
     /// <summary>
     /// Opening the task list clears any selected item, other user and search state left in the
@@ -88,7 +81,7 @@ public class Tasks : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IReq
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(String.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Inbox)));
+        sb.Append(String.Format("<a href=\"Inbox.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumUnreadInbox)));
         sb.Append("<img src=\"images/EmailButton.jpg\" width=\"42\" height=\"42\" /><div>メール</div>");
         sb.Append("</a>");
         sb.Append("</div>");
@@ -102,19 +95,19 @@ public class Tasks : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IReq
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(String.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Task)));
+        sb.Append(String.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumTasks)));
         sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(String.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Contact)));
+        sb.Append(String.Format("<a href=\"Contacts.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumContacts)));
         sb.Append("<img src=\"images/CompanyButton.jpg\" width=\"42\" height=\"42\" /><div>連絡先</div>");
         sb.Append("</a>");
         sb.Append("</div>");
 
         sb.Append("<div class=\"button\">");
-        sb.Append(String.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.Note)));
+        sb.Append(String.Format("<a href=\"Notes.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(ZenreTix.MobileMail.PageTypeEnum.PageTypeEnumNotes)));
         sb.Append("<img src=\"images/btn-note-passive.png\" width=\"42\" height=\"42\" /><div>メモ</div>");
         sb.Append("</a>");
         sb.Append("</div>");

@@ -798,6 +798,7 @@ namespace ZenreTix.MobileMail
                     // outer loop ends on the same condition.
                     if (maxCount <= 0)
                     {
+                        hasNext = findResults.MoreAvailable || findResults.Items.IndexOf(contact) + 1 < findResults.Items.Count;
                         break;
                     }
 
@@ -1115,6 +1116,7 @@ namespace ZenreTix.MobileMail
                         // readCount items are returned when enough exist.
                         if (readCount <= 0)
                         {
+                            hasNext = findResults.MoreAvailable || pos + 1 < view.Offset + findResults.Items.Count;
                             break;
                         }
 
@@ -1231,6 +1233,7 @@ namespace ZenreTix.MobileMail
 
                         if (readCount <= 0)
                         {
+                            hasNext = findResults.MoreAvailable || pos + 1 < view.Offset + findResults.Items.Count;
                             break;
                         }
 
