@@ -1,6 +1,6 @@
 // Stand-in for the Exchange 2010 server behind the EWS Managed API: an in-memory set of mailboxes,
 // loaded once per process from seed.xml beside this assembly and kept for the life of the process.
-// All requests are served here under one lock. Tests may seed their own data with Store.Load.
+// All requests are served here under one lock.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,19 +35,6 @@ namespace Microsoft.Exchange.WebServices.Data
         static readonly Guid AddressSet = new Guid("{00062004-0000-0000-C000-000000000046}");
         static readonly string YomiFirst = new ExtendedPropertyDefinition(AddressSet, 0x802C, MapiPropertyType.String).Key;
         static readonly string YomiLast = new ExtendedPropertyDefinition(AddressSet, 0x802D, MapiPropertyType.String).Key;
-
-        /// <summary>Replaces all mailboxes with those in the given seed file (same format as seed.xml).</summary>
-        public static void Load(string xmlPath)
-        {
-            var doc = XDocument.Load(xmlPath);
-            lock (Sync) mailboxes = Parse(doc);
-        }
-
-        /// <summary>Drops all mailboxes; the next request reloads seed.xml.</summary>
-        public static void Reset()
-        {
-            lock (Sync) mailboxes = null;
-        }
 
         // ---- requests (called by the API types) ----
 
