@@ -43,9 +43,9 @@ public class CalendarTests
         Assert.Equal(date.ToString("yyyyMMdd"), s.FindText);
     }
 
-    static string Add(string user, string subject, DateTime start, DateTime end, bool isPrivate = false)
+    static string Add(string user, string subject, DateTime start, DateTime end, bool isPrivate = false, string body = "")
     {
-        var a = new Appointment(Mailbox(user)) { Subject = subject, Start = start, End = end, Body = new MessageBody { BodyType = BodyType.Text, Text = "" } };
+        var a = new Appointment(Mailbox(user)) { Subject = subject, Start = start, End = end, Body = new MessageBody { BodyType = BodyType.Text, Text = body } };
         if (isPrivate) a.Sensitivity = Sensitivity.Private;
         a.Save(WellKnownFolderName.Calendar);
         return a.Id.UniqueId;
@@ -146,6 +146,19 @@ public class CalendarTests
         Assert.DoesNotContain(tooOld, html);
     }
 
+    [Fact]
+    public void AppointmentList_ReportsMoreBeyondWhatWasRead()
+    {
+        DateTime day = Today.AddDays(200);
+        for (int i = 0; i < 51; i++) Add("saburo", Unique("多数"), day.AddMinutes(i * 10), day.AddMinutes(i * 10 + 5));
+        var page = Harness.Open<Calendar>("p=" + Session("saburo").Encode());
+        Harness.Call(page, "InitAccountInfo");
+        Harness.Call(page, "InitService", Harness.Get(page, "_session"));
+        bool hasNext = false;
+        ((Service2010)Harness.Get(page, "_srv")).GetAppointmentList(day, day.AddDays(1), false, 0, 10, ref hasNext);
+        Assert.True(hasNext);
+    }
+
     // ---- Appnt ----
 
     [Fact]
@@ -209,6 +222,11 @@ public class CalendarTests
         Assert.Contains("時刻を正しく設定してください。", html);
         Assert.Null(Harness.Redirect(page));
         Assert.Empty(Stored("taro", subject));
+        // the page comes back with what was entered
+        Assert.Contains("name=\"TextSubject\" value=\"" + subject + "\"", html);
+        Assert.Contains("持ち物: 資料</textarea>", html);
+        Assert.Matches("name=\"ddStHour\"(?:(?!</select>).)*<option value=\"12\" selected>", html);
+        Assert.Contains("<option value=\"" + (Today.AddDays(63).Year * 100 + Today.AddDays(63).Month) + "\" selected>", html);
     }
 
     [Fact]
@@ -242,15 +260,17 @@ public class CalendarTests
     {
         string open = Unique("花子の会議");
         string secret = Unique("花子の私用");
+        string secretNote = Unique("通院");
         string past = Unique("花子の先週");
         Add("hanako", open, Today.AddDays(4).AddHours(10), Today.AddDays(4).AddHours(11));
-        Add("hanako", secret, Today.AddDays(4).AddHours(18), Today.AddDays(4).AddHours(19), true);
+        Add("hanako", secret, Today.AddDays(4).AddHours(18), Today.AddDays(4).AddHours(19), true, secretNote);
         Add("hanako", past, Today.AddDays(-6).AddHours(10), Today.AddDays(-6).AddHours(11));
 
         string html = Others("hanako", PageTypeEnum.PageTypeEnumOtherCalendar);
         Assert.Contains("鈴木 花子の予定表", html);
         Assert.Contains(open, html);
         Assert.DoesNotContain(secret, html);
+        Assert.DoesNotContain(secretNote, html);
         Assert.Contains("プライベートな予定", html);
         Assert.DoesNotContain(past, html);
         Assert.Equal("hanako", Decode(Link(html, "Appnt.aspx", open)).OtherUserName);

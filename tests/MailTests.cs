@@ -52,6 +52,7 @@ public class MailTests
         Assert.Contains(newest, all);
         Assert.Contains("＞</a>", all);
         Assert.Equal(10, Regex.Matches(all, "name=\"c\"").Count);
+        Assert.Matches("Tasks\\.aspx\\?p=[^\"&]+&f=" + (int)PageTypeEnum.PageTypeEnumTasks + "\"", all);
 
         string second = Harness.Load(Open<Inbox>("p=" + P("saburo", PageTypeEnum.PageTypeEnumFullInbox) + "&pg=1"));
         Assert.Contains(string.Format("{0} 件中 11 - {1} 件目", inbox.TotalCount, Math.Min(20, inbox.TotalCount)), second);
@@ -61,6 +62,10 @@ public class MailTests
         string unread = Harness.Load(Open<Inbox>("p=" + P("saburo", PageTypeEnum.PageTypeEnumFullInbox) + "&f=1"));
         Assert.Contains("受信トレイ(未読)", unread);
         Assert.Contains(string.Format("{0} 件中 1 - ", inbox.UnreadCount), unread);
+
+        // a folder whose name holds markup characters is shown as text
+        var rd = inbox.FindFolders(new Ews.FolderView(10)).Folders.Single(f => f.DisplayName == "R&D <試作>");
+        Assert.Contains("受信トレイ-R&amp;D &lt;試作&gt;(全件)", Harness.Load(Open<Inbox>("p=" + P("saburo", PageTypeEnum.PageTypeEnumFullInbox, "", rd.Id.UniqueId))));
     }
 
     [Fact]
@@ -78,6 +83,7 @@ public class MailTests
 
         string html = Post<Inbox>(p, out _, "cmd", "5", "c", id1, "c", id2);
         Assert.DoesNotContain(s1, html);
+        Assert.Contains(string.Format("{0} 件中", Ews.Folder.Bind(Mailbox("taro"), Ews.WellKnownFolderName.Inbox).TotalCount), html);
         Assert.Null(Find("taro", Ews.WellKnownFolderName.Inbox, s2));
         Assert.NotNull(Find("taro", Ews.WellKnownFolderName.DeletedItems, s1));
         Assert.NotNull(Find("taro", Ews.WellKnownFolderName.DeletedItems, s2));

@@ -93,6 +93,11 @@ public class OfficeTests
         Post<Contacts>(p, out html, "cmd", "2", "DDSelItem", "2", "TextFind", "該当なし");
         Assert.Contains("検索条件に一致する連絡先は登録されていません。", html);
         Assert.Empty(Links(html, "Contact.aspx"));
+
+        // a contact group among the contacts is passed over
+        Post<Contacts>("p=" + P("saburo", PageTypeEnum.PageTypeEnumContacts), out html, "cmd", "2", "DDSelItem", "0", "TextFind", "");
+        Assert.Single(Links(html, "Contact.aspx"));
+        Assert.Contains("高橋 一郎", html);
     }
 
     [Fact]

@@ -213,15 +213,15 @@ public partial class Calendar : PageBaseS
 
 				if (calendarItem.IsPrivateEntry && !isMy)
 				{
-					// Times from the service are shifted by nine hours before display, and the
-					// same shift is applied to the end time so both dates are compared on the same
-					// clock.
+					// Times from the service are shifted by nine hours before display, and each
+					// start is compared with the previous item's start on the same clock.
+					DateTime previousDate = acurrentDate;
 					acurrentDate = calendarItem.StartDate.AddHours(9);
 					if (_session.DayView != "0")
 					{
 
 						//同じではない場合には日付の開始ラベル
-						if (!acurrentDate.Date.Equals(calendarItem.EndDate.AddHours(9).Date))
+						if (!acurrentDate.Date.Equals(previousDate.Date))
 						{
 							sb.Append("<div class=\"body\">");
 							sb.Append("<a href=\"#\"><div class=\"runtur\">" + String.Format("{0:yyyy年MM月dd日}", acurrentDate) + "</div></a>");
@@ -232,13 +232,13 @@ public partial class Calendar : PageBaseS
 				}
 				else
 				{
-
+					DateTime previousDate = acurrentDate;
 					acurrentDate = calendarItem.StartDate.AddHours(9);
 					if (_session.DayView != "0")
 					{
 
 						//同じではない場合には日付の開始ラベル
-						if (!acurrentDate.Date.Equals(calendarItem.EndDate.AddHours(9).Date))
+						if (!acurrentDate.Date.Equals(previousDate.Date))
 						{
 							sb.Append("<div class=\"body\">");
 							sb.Append("<div class=\"runtur\"><a href=\"#\">" + String.Format("{0:yyyy年MM月dd日}", acurrentDate) + "</a></div>");
@@ -296,7 +296,7 @@ public partial class Calendar : PageBaseS
 		DateTime endDate2 = new DateTime(endDateTime.Year, endDateTime.Month, endDateTime.Day, Int32.Parse("00"), Int32.Parse("00"), Int32.Parse("00"));
 		if (endDateTime2.CompareTo(endDate2) == 0)
 		{
-			endValue = String.Format("{0}月{1}日　{2}時{3}分", endDateTime.ToString("MM"), endDateTime.ToString("dd"), "24", "00");
+			endValue = String.Format("{0}月{1}日　{2}時{3}分", endDateTime.AddDays(-1).ToString("MM"), endDateTime.AddDays(-1).ToString("dd"), "24", "00");
 			if (_session.DayView == "1")
 			{
 				endValue = String.Format("{0}時{1}分", "24", "00");

@@ -541,7 +541,7 @@ public class Calendar : PageBaseS
             sb.Append("</div>");
         }
         sb.Append("</div>");
-        sb.Append("</archive>");
+        sb.Append("</cmd>");
         return sb.ToString();
     }
 

@@ -110,6 +110,10 @@ public partial class Error : PageBaseS, IRequiresSessionState
             {
                 span += string.Format("{0}\">", new QueryNote(_session.UserId, _userInfo.Password, _session.Id).GetBase64UrlParam());
             }
+            else
+            {
+                span += string.Format("{0}\">", UrlDefaultParameter);
+            }
         }
 
         // 出力を追加

@@ -93,10 +93,10 @@ public partial class FindUser : PageBaseP
     /// <param name="e"></param>
     protected void Page_Load(object sender, EventArgs e)
     {
-        // 件数初期化
-        Application["Count"] = 0;
-        Application["ArchiveP"] = "";
-        Application["ArchiveSearch"] = "";
+        // 件数初期化(要求ごとの値)
+        Context.Items["Count"] = 0;
+        Context.Items["ArchiveP"] = "";
+        Context.Items["ArchiveSearch"] = "";
 
         // 読み込み情報
         Int32 pageNo = _session.PageNo * _pageSize;
@@ -104,10 +104,10 @@ public partial class FindUser : PageBaseP
         // 内線リスト
         if (_session.PageType == PageTypeEnum.FindDial)
         {
-            Application["ArchiveSearch"] = _session.FindDialValue;
+            Context.Items["ArchiveSearch"] = _session.FindDialValue;
             if(_session.ViewCarrier > 0)
             {
-                Application["ArchiveP"] = "c=" + _session.ViewCarrier.ToString();
+                Context.Items["ArchiveP"] = "c=" + _session.ViewCarrier.ToString();
             }
 
             Int32 retCount = 0;
@@ -116,20 +116,20 @@ public partial class FindUser : PageBaseP
                                                   pageNo,
                                                   _pageSize,
                                                   ref retCount);
-            Application["Count"] = retCount;
+            Context.Items["Count"] = retCount;
         }
 
         // ユーザーリスト
         if (_session.PageType == PageTypeEnum.Directory)
         {
-            Application["ArchiveSearch"] = _session.SearchDirVal;
+            Context.Items["ArchiveSearch"] = _session.SearchDirVal;
 
             Int32 retCount = 0;
             _session.CompanyItems = _srv.GetCompanyList(_session.SearchDirVal,
                                                         pageNo,
                                                         _pageSize,
                                                         ref retCount);
-            Application["Count"] = retCount;
+            Context.Items["Count"] = retCount;
         }
 
         // ページ数取得
@@ -215,7 +215,7 @@ public partial class FindUser : PageBaseP
             if (end < maxpage)
             {
                 html.Append(String.Format(@"<strong class=""hand"" onclick=""callOLocat('{0}&pg={1}');"">→</strong>&nbsp;",
-                                           GetScriptPageParameter(), (end+1)));
+                                           GetScriptPageParameter(), end));
             }
 
             if (_session.PageNo == 0)
@@ -346,7 +346,7 @@ public partial class FindUser : PageBaseP
                         foreach (CompanyListItem item in list)
                         {
                             html.Append(@"<div class=""body"">");
-                            html.Append(String.Format(@"<a href=""FindUser.aspx?p={0}"">", _session.EncodeDefaultParameter(PageTypeEnum.Directory)));
+                            html.Append(String.Format(@"<a href=""FindUser.aspx?p={0}"">", _session.EncodePropertiesId(item.UserName)));
                             html.Append(String.Format(@"<div class=""main l1"">{0}</div>", Server.HtmlEncode(item.FullName)));
                             html.Append(@"<div class=""navi l1"">&gt;</div>");                            
                             html.Append(@"</a>");

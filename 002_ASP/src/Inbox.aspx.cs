@@ -80,12 +80,14 @@ public partial class Inbox : PageBaseS
             {
                 _srv.DeleteMailMessages(unique_ids, _session.FolderName);
             }
+            // 処理後の件数を再取得
+            _messageCount = _srv.GetMailMessageCount(_session.FolderName, _bUnreadOnly);
         }
 
-        // コントロール生成
+        // コントロール生成(GenArchiveが範囲外のページ番号を繰り下げるため先に生成)
+        LiteralArchive.Text = this.GenArchive();
         LiteralHeader.Text = this.GenHeader();
         LiteralNavigator.Text = this.GenNavigator();
-        LiteralArchive.Text = this.GenArchive();
         LiteralCommand.Text = this.GenCommand();
 
     }
@@ -125,7 +127,7 @@ public partial class Inbox : PageBaseS
 
         sb.Append("<header>");
         sb.Append("<div class=\"body\">");
-        sb.Append(string.Format("<div class=\"title\">{0}</div>",title));
+        sb.Append(string.Format("<div class=\"title\">{0}</div>",Server.HtmlEncode(title)));
 
         // 前ページボタン
         if (_session.PageNo > 0)
@@ -208,7 +210,7 @@ public partial class Inbox : PageBaseS
 
         // タスクコマンド
         sb.Append("<div class=\"button\">");
-        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumNotes)));
+        sb.Append(string.Format("<a href=\"Tasks.aspx?p={0}&f={1}\">", UrlDefaultParameter, GetPageTypeValue(PageTypeEnum.PageTypeEnumTasks)));
         sb.Append("<img src=\"images/btn-todo-passive.gif\" width=\"42\" height=\"42\" /><div>仕事</div>");
         sb.Append("</a>");
         sb.Append("</div>");

@@ -237,7 +237,7 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
                 if (msg.OutlookMessageClass.StartsWith("IPM.Schedule.Meeting.Resp."))
                 {
-                    string atName = Server.HtmlEncode(GetAddressRecipient(msg.From));
+                    string atName = GetAddressRecipient(msg.From);
                     string responseType = "";
                     switch (msg.OutlookMessageClass)//"Tent","Neg","Pos"
                     {
@@ -262,7 +262,7 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
                 if (msg.OutlookMessageClass == "IPM.Schedule.Meeting.Canceled")
                 {
-                    string atName = Server.HtmlEncode(GetAddressRecipient(msg.From));
+                    string atName = GetAddressRecipient(msg.From);
                     sb.Append("<div class=\"header\">");
                     sb.Append(string.Format("<div class=\"date\">From:{0}<br>会議はキャンセルされました。</div>", Server.HtmlEncode(atName)));
                     sb.Append("</div>");
@@ -342,15 +342,12 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
                 {
                     if (!bRms)
                     {
-                        body = body.Replace(" &", " &amp;");
+                        body = body.Replace("&", "&amp;");
                         body = body.Replace("<", "&lt;");
                         body = body.Replace(">", "\0gt;");
 
-                        Regex regexp = new Regex(@"(http://[\w\+-~\?\./#&:@%]+)", RegexOptions.IgnoreCase);
+                        Regex regexp = new Regex(@"(https?://[\w\+-~\?\./#&:@%]+)", RegexOptions.IgnoreCase);
                         body = regexp.Replace(body, "<a target=_new href='$1'>$1</a>");
-
-                        Regex regexps = new Regex(@"(https://[\w\+-~\?\./#&:@%]+)", RegexOptions.IgnoreCase);
-                        body = regexps.Replace(body, "<a target=_new href='$1'>$1</a>");
 
                         body = body.Replace("\0gt;", "&gt;");
                         body = body.Replace("\r\n", "\n").Replace("\r", "\n").TrimEnd('\n');

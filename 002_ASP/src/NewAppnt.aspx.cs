@@ -36,8 +36,8 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        // A fresh item is built on every request. On a post it gets values only inside saveItem,
-        // and only once validation passes.
+        // A fresh item is built on every request. On a post saveItem fills it from the form, so
+        // a rejected post redisplays what the user entered.
         AppointmentItem item = new AppointmentItem();
 
         // 投稿チェック
@@ -57,9 +57,8 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
             item.StartTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, DateTime.Now.Hour, DateTime.Now.Minute / 5 * 5, 0);
             // StartTime is the current time rounded down to a 5-minute step, so it matches an
             // option in GenMinList. For example, 14:37 gives 14:35 and the end becomes 15:35.
-            // After 23:00 the end falls on the next day, but only its hour and minute are
-            // rendered, and saveItem rebuilds both times on one day.
-            item.EndTime = item.StartTime.AddHours(1);
+            // saveItem builds both times on one day, so after 23:00 the end stays at 23:55.
+            item.EndTime = item.StartTime.Hour < 23 ? item.StartTime.AddHours(1) : item.StartTime.Date.AddHours(23).AddMinutes(55);
 
             // メッセージから作成
             // ?m=1
@@ -113,11 +112,22 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
             int edHour = GetFormInt("ddEdHour");
             int edMin = GetFormInt("ddEdMin");
 
+            // 項目の設定(エラー時もこの入力値で再表示する)
+            // Only trailing whitespace is removed, so leading indentation typed in the fields is
+            // kept.
+            item.Subject = GetFormString("TextSubject").TrimEnd();
+            item.Description = GetFormString("TextDesc").TrimEnd();
+            item.StartTime = new DateTime(year, month, 1, stHour, stMin, 0);
+            item.EndTime = new DateTime(year, month, 1, edHour, edMin, 0);
+
             // 時刻設定
             DateTime stTime = new DateTime(year, month, day, stHour, stMin, 0);
             // Start and end always share the same day. An impossible date, such as day 31 in a
-            // 30-day month, throws ArgumentOutOfRangeException and is handled below.
+            // 30-day month, throws ArgumentOutOfRangeException and is handled below; the page
+            // then shows the entered month and times on day 1.
             DateTime edTime = new DateTime(year, month, day, edHour, edMin, 0);
+            item.StartTime = stTime;
+            item.EndTime = edTime ;
 
             // 時刻チェック
             if(stTime > edTime)
@@ -126,14 +136,6 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
                 LiteralError.Text = "<div class=\"errmsg\">時刻を正しく設定してください。</div>";
                 return;
             }
-
-            // 項目の設定
-            item.StartTime = stTime;
-            item.EndTime = edTime ;
-            // Only trailing whitespace is removed, so leading indentation typed in the fields is
-            // kept.
-            item.Subject = GetFormString("TextSubject").TrimEnd();
-            item.Description = GetFormString("TextDesc").TrimEnd();
 
             // 予定の作成。
             _srv.CreateAppointment(item);

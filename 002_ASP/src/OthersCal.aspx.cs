@@ -264,7 +264,7 @@ public partial class OthersCal : PageBaseS
                     subject = subject.Substring(0, 37) + "...";
                 }
 
-                String body = GetFirstLine(item.Description);
+                String body = item.Private ? "" : GetFirstLine(item.Description);
                 if (body.Length > 37)
                 {
                     body = body.Substring(0, 37) + "...";

@@ -82,6 +82,7 @@ public partial class SendMail : PageBaseS, System.Web.SessionState.IRequiresSess
         else if( GetQueryInt("m") >= 0 )
         {
             // ?idx=000000&m=0&action=1   取り消し？
+            item.UniqueId = GetQueryString("idx");
 
             switch(GetQueryInt("m")){
                 case 1:

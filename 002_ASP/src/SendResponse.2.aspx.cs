@@ -124,12 +124,17 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
 				break;
 		}
 
-		// The response is sent only when ddResoInput is 1. For any other value the confirmation
-		// below is still shown even though nothing was sent.
+		// The response is sent only when ddResoInput is 1. For any other value, or when the
+		// service returns an error, the error block is shown instead of the confirmation.
+		ZenreTix.MobileMail.ApplicationError error = null;
 		if (resInputSelection == 1)
 		{
 			int appId = -1;
-			ZenreTix.MobileMail.ApplicationError error = _srv.Response(GetPersonId(), GetSessionKey(), GetBaseUri(), appId, _tmpFilePath, _tmpSmtpAddress, _tmpSmtpPort, _tmpAuthentication, _tmpPopBeforeSmtp, _tmpPopAddress, _tmpPopPort, _tmpUserName, _tmpPassword, true, this.MailAddress, this.SendaName, reply, resReason, dtStart, dtEnd);
+			error = _srv.Response(GetPersonId(), GetSessionKey(), GetBaseUri(), appId, _tmpFilePath, _tmpSmtpAddress, _tmpSmtpPort, _tmpAuthentication, _tmpPopBeforeSmtp, _tmpPopAddress, _tmpPopPort, _tmpUserName, _tmpPassword, true, this.MailAddress, this.SendaName, reply, resReason, dtStart, dtEnd);
+		}
+		if (resInputSelection != 1 || error != null)
+		{
+			return GenError();
 		}
 
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();

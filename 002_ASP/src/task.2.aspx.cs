@@ -26,8 +26,9 @@ public partial class Tasks : ZenreTix.MobileMail.PageBaseS, System.Web.SessionSt
         ZenreTix.MobileMail.TaskItem[] items = _srv.GetTaskList(offset, _pageSize, ref hasNext);
         // If the stored page is now past the end, for example after tasks were removed, the list
         // steps back exactly one page. From offset 30 with a page size of 10 it retries at offset
-        // 20. hasNext is taken from the retry, and an empty first page stays empty.
-        if (items.Length == 0 && offset > 0) {
+        // 20. hasNext is taken from the retry, and an empty first page stays empty. A failed
+        // fetch (null) is left to GenArchive, which shows the error.
+        if (items != null && items.Length == 0 && offset > 0) {
             --_session.PageNo;
             offset = (_session.PageNo * _pageSize);
             items = _srv.GetTaskList(offset, _pageSize, ref hasNext);

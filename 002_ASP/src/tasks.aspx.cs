@@ -175,7 +175,7 @@ public partial class Tasks : PageBaseS, IRequiresSessionState
                     {
                         start = this.GetFormInt("TXT1");
                         if (start < 0) start = 0;
-                        ps = 0; ms = (int)ListMode.None;
+                        ps = start; ms = (int)ListMode.None;
                     }
                     break;
                 case COMMAND_ID.PageUp:
@@ -279,7 +279,7 @@ public partial class Tasks : PageBaseS, IRequiresSessionState
 
             // body
             sb.Append("<div class=\"body\">");
-            sb.Append(string.Format("<div class=\"pgr\">パラメター(start, mode): {0}-{1}, {2}-{3}-{4}, {5}, {6}, {7}</div>", startIndex, hitCount, endIndex, search, pageCount, dis, mode));
+            sb.Append(string.Format("<div class=\"pgr\">パラメター(start, mode): {0}-{1}, {2}-{3}-{4}, {5}, {6}, {7}</div>", startIndex, hitCount, endIndex, search, pageCount, dis, mode, pageBase));
 
             sb.Append(string.Format("<span>全 {0} 件中 {1} - {2}</span>", searchCount, startIndex, endIndex));
             sb.Append("</div>");

@@ -123,6 +123,12 @@ namespace Microsoft.Exchange.WebServices.Data
         public EmailAddressDictionary EmailAddresses => Part("EmailAddresses", () => new EmailAddressDictionary());
     }
 
+    /// <summary>A contact group (distribution list) kept among the contacts.</summary>
+    public class ContactGroup : Item
+    {
+        internal ContactGroup() : base(null, "IPM.DistList") { }
+    }
+
     public class Task : Item
     {
         internal Task() : base(null, "IPM.Task") { }

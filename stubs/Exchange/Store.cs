@@ -456,6 +456,7 @@ namespace Microsoft.Exchange.WebServices.Data
                 case "note": item = new EmailMessage(null, "IPM.StickyNote"); break;
                 case "appointment": item = new Appointment(null); break;
                 case "contact": item = new Contact(); break;
+                case "group": item = new ContactGroup(); break;
                 case "task": item = new Task(); break;
                 default: throw new FormatException("seed: unknown element <" + kind + ">");
             }

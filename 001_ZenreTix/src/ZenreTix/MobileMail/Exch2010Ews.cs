@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Net;
 using System.Net.Security;
@@ -233,6 +234,7 @@ namespace ZenreTix.MobileMail
                 // page. Without this line the loop would fetch the same page forever.
                 view.Offset += findResults.Items.Count;
              } while (findResults.MoreAvailable && readCount > 0);
+            hasNext = findResults.MoreAvailable;
 
             _logger.LogInformation(_userName + ":スケジュール一覧取得:" + appointments.Count.ToString() + "件のスケジュールを取得しました。");
 
@@ -337,6 +339,7 @@ namespace ZenreTix.MobileMail
                     }
                     view.Offset += findResults.Items.Count;
                 } while (findResults.MoreAvailable && readCount > 0);
+                hasNext = findResults.MoreAvailable;
                 _logger.LogInformation(userName + ":他スケジュール一覧取得:" + appointments.Count.ToString() + "件のスケジュールを取得しました。");
             }
             catch (Exception ex)
@@ -555,8 +558,8 @@ namespace ZenreTix.MobileMail
                 string adsPath = GetLdapDomain();
                 // The domain controller and base DN come from the constructor's domain. The search
                 // runs under the same account as the EWS calls.
-                DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
-                DirectorySearcher deSearch = new DirectorySearcher(de);
+                using DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
+                using DirectorySearcher deSearch = new DirectorySearcher(de);
                 // The user name is escaped so that characters with a meaning in the filter syntax,
                 // such as *, ( and ), cannot widen the search.
                 deSearch.Filter = "(&(objectClass=user)(SAMAccountName=" + EscapeLdapFilterValue(userName) + "))";
@@ -566,7 +569,7 @@ namespace ZenreTix.MobileMail
                 SearchResult results = deSearch.FindOne();
                 if (results != null)
                 {
-                    DirectoryEntry oDE = results.GetDirectoryEntry();
+                    using DirectoryEntry oDE = results.GetDirectoryEntry();
 
 
                     ldapAccount = new LDAPAccountInfo();
@@ -598,15 +601,15 @@ namespace ZenreTix.MobileMail
             {
                 string adsPath = GetLdapDomain();
 
-                DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
-                DirectorySearcher deSearch = new DirectorySearcher(de);
+                using DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
+                using DirectorySearcher deSearch = new DirectorySearcher(de);
                 deSearch.Filter = "(&(objectClass=user)(SAMAccountName=" + EscapeLdapFilterValue(userName) + "))";
                 deSearch.PropertiesToLoad.Add("cn");
                 SearchResult results = deSearch.FindOne();
 
                 if (results != null)
                 {
-                    DirectoryEntry oDE = results.GetDirectoryEntry();
+                    using DirectoryEntry oDE = results.GetDirectoryEntry();
                     emailAddress = GetPrimaryAddress(oDE);
                 }
 
@@ -763,7 +766,7 @@ namespace ZenreTix.MobileMail
 
                 // Each page is reused. startPos paging is not applied here; maxCount alone limits
                 // the result.
-                foreach (Contact contact in findResults.Items)
+                foreach (Contact contact in findResults.Items.OfType<Contact>())
                 {
                     ContactItem item = new ContactItem();
 
@@ -825,7 +828,7 @@ namespace ZenreTix.MobileMail
             {
                 string adsPath = GetLdapDomain();
 
-                DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
+                using DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
 
                 // An empty search becomes "*", which matches every entry that has the attribute.
                 // Otherwise the text is wrapped as a substring match.
@@ -841,7 +844,7 @@ namespace ZenreTix.MobileMail
                 }
 
 
-                DirectorySearcher deSearch = new DirectorySearcher(de);
+                using DirectorySearcher deSearch = new DirectorySearcher(de);
                 // Only types 0–5 set a filter. Each one also requires showInAddressBook, so hidden
                 // accounts never appear.
                 switch (findType)
@@ -868,7 +871,7 @@ namespace ZenreTix.MobileMail
                 deSearch.PropertiesToLoad.Add("cn");
                 // FindAll returns every match from the directory, and maxCount is applied while
                 // iterating.
-                SearchResultCollection results = deSearch.FindAll();
+                using SearchResultCollection results = deSearch.FindAll();
                 foreach (SearchResult result in results)
                 {
                     try
@@ -940,7 +943,7 @@ namespace ZenreTix.MobileMail
             {
                 string adsPath = GetLdapDomain();
 
-                DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
+                using DirectoryEntry de = new DirectoryEntry("LDAP://" + _dcserver + "/" + adsPath, _userName, _password);
                 if (findText == String.Empty)
                 {
                     findText = "*";
@@ -951,7 +954,7 @@ namespace ZenreTix.MobileMail
                 }
 
 
-                DirectorySearcher deSearch = new DirectorySearcher(de);
+                using DirectorySearcher deSearch = new DirectorySearcher(de);
                 switch (findType)
                 {
                     case 0:	//全て
@@ -976,7 +979,7 @@ namespace ZenreTix.MobileMail
                         break;
                 }
                 deSearch.PropertiesToLoad.Add("cn");
-                SearchResultCollection results = deSearch.FindAll();
+                using SearchResultCollection results = deSearch.FindAll();
                 foreach (SearchResult result in results)
                 {
                     try

@@ -10,6 +10,7 @@ namespace ZenreTix.MobileMail
     {
         protected static  string _baseFolder = "c:\\log";
         protected static string _fileNamePrefix = "pocketex";
+        private static readonly object _lockObject = new object();
 
         public Logger()
         {
@@ -41,7 +42,7 @@ namespace ZenreTix.MobileMail
             DateTime now = DateTime.Now;
             string path = string.Concat(new object[] { fileNamePrefix, "-", now.Year, "-", now.Month.ToString("00"), "-", now.Day.ToString("00"), ".log" });
             path = Path.Combine(_baseFolder, path);
-            lock (this)
+            lock (_lockObject)
             {
                 try
                 {
