@@ -1,18 +1,18 @@
 #!/bin/bash
 # Starts the site: the directory stand-in (slapd + bind-name relay), fastcgi-mono-server4 with the
-# site built into 002_ASP/src/bin, and nginx on http://127.0.0.1:8080/MobileMail/.
+# site built into MobileMail/src/bin, and nginx on http://127.0.0.1:8080/MobileMail/.
 # "./start.sh stop" stops them again.
 set -e
 top=$(cd "$(dirname "$0")" && pwd)
 run=$top/run
-site=$top/002_ASP/src
+site=$top/MobileMail/src
 mkdir -p "$run"
 stop() { [ -f "$run/$1.pid" ] && kill "$(cat "$run/$1.pid")" 2>/dev/null || true; rm -f "$run/$1.pid"; }
 if [ "$1" = stop ]; then
     stop nginx; stop fastcgi; bash "$top/stubs/ldap/start.sh" stop; exit 0
 fi
 bash "$top/stubs/ldap/start.sh"
-[ -f "$site/bin/MobileMail.dll" ] || dotnet build "$top/002_ASP/MobileMail.csproj" -v q
+[ -f "$site/bin/MobileMail.dll" ] || dotnet build "$top/MobileMail/MobileMail.csproj" -v q
 stop nginx; stop fastcgi
 export MONO_IOMAP=all
 setsid nohup fastcgi-mono-server4 /applications=/MobileMail:"$site" /socket=tcp:127.0.0.1:9001 > "$run/fastcgi.log" 2>&1 &

@@ -3,5 +3,5 @@
 set -e
 top=$(cd "$(dirname "$0")" && pwd)
 bash "$top/stubs/ldap/start.sh"
-dotnet build "$top/002_ASP/MobileMail.csproj" -v q -nologo
+dotnet build "$top/MobileMail/MobileMail.csproj" -v q -nologo
 dotnet test "$top/tests/MobileMail.Tests.csproj" -nologo --logger "trx;LogFileName=results.trx" --results-directory "$top/run/tests" "$@"

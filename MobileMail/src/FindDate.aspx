@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="findDate.aspx.cs" Inherits="FindDate" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="FindDate.aspx.cs" Inherits="FindDate" %>
 
 <!DOCTYPE HTML>
 <html lang="ja">
