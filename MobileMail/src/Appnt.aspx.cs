@@ -190,7 +190,7 @@ public partial class Appnt : ZenreTix.MobileMail.PageBaseS
         else
         {
             // The user sees a generic message, and the item id goes only to the log.
-            htmlSB.Append(string.Format("<div class=\"err\">予定情報を取得できませんでした。</div>"));
+            htmlSB.Append("<div class=\"err\">予定情報を取得できませんでした。</div>");
             _logger.LogError("予定情報を正しく取得できませんでした。" + _session.UniqueId);
         }
 

@@ -25,23 +25,23 @@ public partial class Calendar : PageBaseS
 	protected void Page_Load(object sender, EventArgs e)
 	{
 		// ページ番号が指定するレコードの順番を算出
-		int _startRecord = _session.PageNo * _pageSize;
+		int startRecord = _session.PageNo * _pageSize;
 
 		//予定を取得して返す
 		bool hasNext;
 		// The retrieval mode 1 and the configured history setting are passed through unchanged;
 		// hasNext comes back from the service and later decides whether the next-page arrow is
 		// drawn.
-		CalendarItem[] items = _srv.GetCalendar(_startRecord, _pageSize, 1, ApplicationUtility.GetConfigCalendarHistories(), out hasNext);
+		CalendarItem[] items = _srv.GetCalendar(startRecord, _pageSize, 1, ApplicationUtility.GetConfigCalendarHistories(), out hasNext);
 		// When a page number points past the last record, for example PageNo 3 with a page size of
 		// 10 and only 30 items, the fetch returns nothing, so the page steps back one and is
 		// fetched again; this happens only once and never for the first page.
-		if (items.Length == 0 && _startRecord > 0)
+		if (items.Length == 0 && startRecord > 0)
 		{
 			//余りが割り切れずにページ数を超えた場合はページ数を１つ戻す
 			_session.PageNo = _session.PageNo - 1;
-			_startRecord = _session.PageNo * _pageSize;
-			items = _srv.GetCalendar(_startRecord, _pageSize, 1, ApplicationUtility.GetConfigCalendarHistories(), out hasNext);
+			startRecord = _session.PageNo * _pageSize;
+			items = _srv.GetCalendar(startRecord, _pageSize, 1, ApplicationUtility.GetConfigCalendarHistories(), out hasNext);
 		}
 
 		// The header is built after the retry so that hasNext and PageNo describe the page
@@ -204,7 +204,7 @@ public partial class Calendar : PageBaseS
 		}
 		else
 		{
-			DateTime acurrentDate = DateTime.MinValue;
+			DateTime currentDate = DateTime.MinValue;
 			foreach (CalendarItem calendarItem in items)
 			{
 				// Page_Init clears UniqueId on every request, so isMy is true here and private
@@ -215,16 +215,16 @@ public partial class Calendar : PageBaseS
 				{
 					// Times from the service are shifted by nine hours before display, and each
 					// start is compared with the previous item's start on the same clock.
-					DateTime previousDate = acurrentDate;
-					acurrentDate = calendarItem.StartDate.AddHours(9);
+					DateTime previousDate = currentDate;
+					currentDate = calendarItem.StartDate.AddHours(9);
 					if (_session.DayView != "0")
 					{
 
 						//同じではない場合には日付の開始ラベル
-						if (!acurrentDate.Date.Equals(previousDate.Date))
+						if (!currentDate.Date.Equals(previousDate.Date))
 						{
 							sb.Append("<div class=\"body\">");
-							sb.Append("<a href=\"#\"><div class=\"runtur\">" + String.Format("{0:yyyy年MM月dd日}", acurrentDate) + "</div></a>");
+							sb.Append("<a href=\"#\"><div class=\"runtur\">" + String.Format("{0:yyyy年MM月dd日}", currentDate) + "</div></a>");
 							sb.Append("</div>");
 						}
 					}
@@ -232,16 +232,16 @@ public partial class Calendar : PageBaseS
 				}
 				else
 				{
-					DateTime previousDate = acurrentDate;
-					acurrentDate = calendarItem.StartDate.AddHours(9);
+					DateTime previousDate = currentDate;
+					currentDate = calendarItem.StartDate.AddHours(9);
 					if (_session.DayView != "0")
 					{
 
 						//同じではない場合には日付の開始ラベル
-						if (!acurrentDate.Date.Equals(previousDate.Date))
+						if (!currentDate.Date.Equals(previousDate.Date))
 						{
 							sb.Append("<div class=\"body\">");
-							sb.Append("<div class=\"runtur\"><a href=\"#\">" + String.Format("{0:yyyy年MM月dd日}", acurrentDate) + "</a></div>");
+							sb.Append("<div class=\"runtur\"><a href=\"#\">" + String.Format("{0:yyyy年MM月dd日}", currentDate) + "</a></div>");
 							sb.Append("</div>");
 						}
 					}
@@ -251,7 +251,7 @@ public partial class Calendar : PageBaseS
 					sb.Append("<a href=\"" + this.GetAppointLink(calendarItem, isMy) + "\">");
 					// The title is HTML-encoded because it is user text placed inside markup; the
 					// date string is built from digits only.
-					sb.Append("<div class=\"main2\">" + this.GetDetailDate(acurrentDate, calendarItem.EndDate.AddHours(9)) + "<br/>" + Server.HtmlEncode(calendarItem.Title) + "<br /></div>");
+					sb.Append("<div class=\"main2\">" + this.GetDetailDate(currentDate, calendarItem.EndDate.AddHours(9)) + "<br/>" + Server.HtmlEncode(calendarItem.Title) + "<br /></div>");
 					sb.Append("<div class=\"navi\">&gt;</div>");
 					sb.Append("</a>");
 
@@ -293,7 +293,7 @@ public partial class Calendar : PageBaseS
 
 		//終了時間が次の日の0時00分ならば時間部分を二十四で記載する。
 		DateTime endDateTime2 = new DateTime(endDateTime.Year, endDateTime.Month, endDateTime.Day, endDateTime.Hour, endDateTime.Minute, endDateTime.Second);
-		DateTime endDate2 = new DateTime(endDateTime.Year, endDateTime.Month, endDateTime.Day, Int32.Parse("00"), Int32.Parse("00"), Int32.Parse("00"));
+		DateTime endDate2 = new DateTime(endDateTime.Year, endDateTime.Month, endDateTime.Day, 0, 0, 0);
 		if (endDateTime2.CompareTo(endDate2) == 0)
 		{
 			endValue = String.Format("{0}月{1}日　{2}時{3}分", endDateTime.AddDays(-1).ToString("MM"), endDateTime.AddDays(-1).ToString("dd"), "24", "00");

@@ -214,7 +214,7 @@ public class Calendar : PageBaseS
         sb.Append("</div>");
         sb.Append("</div>");
         sb.Append("</header>");
-        return sb.ToString(); ;
+        return sb.ToString();
     }
 
     /// <summary>
@@ -313,39 +313,39 @@ public class Calendar : PageBaseS
             {
                 foreach (AppointmentItem item in items)
                 {
-                    string s1;
+                    string subject;
                     if (!item.AlldayEvent)
                     {
-                        s1 = item.StartTime.ToShortTimeString() + "- " + item.Subject;
+                        subject = item.StartTime.ToShortTimeString() + "- " + item.Subject;
                         // An item that starts on a day other than the target day, such as one
                         // carried over from the previous day, gets its "MM/dd " date prefix so it
                         // isn't read as today's.
                         if (_targetDate != item.StartTime.Date)
                         {
-                            s1 = string.Format("{0,2:00}/{1,2:00} ", item.StartTime.Month, item.StartTime.Day) + s1;
+                            subject = string.Format("{0,2:00}/{1,2:00} ", item.StartTime.Month, item.StartTime.Day) + subject;
                         }
                     }
                     else
                     {
-                        s1 = "終日 " + item.Subject;
+                        subject = "終日 " + item.Subject;
                     }
                     // Cuts to 37 characters plus "..." before HTML encoding, so entities are never
                     // split. Example: a 50-character line becomes 37 characters + "..." = 40
                     // characters.
-                    if (s1.Length > 37)
+                    if (subject.Length > 37)
                     {
-                        s1 = s1.Substring(0,37) + "...";
+                        subject = subject.Substring(0,37) + "...";
                     }
-                    string s2 = GetFirstLine(item.Description);
-                    if (s2.Length > 37)
+                    string body = GetFirstLine(item.Description);
+                    if (body.Length > 37)
                     {
-                        s2 = s2.Substring(0, 37) + "...";
+                        body = body.Substring(0, 37) + "...";
                     }
                     
                     // ボディ
                     sb.Append("<div class=\"body\">");
                     sb.Append(string.Format("<a href=\"Appnt.aspx?p={0}\">", _session.EncodeUniqueId(item.UniqueID)));
-                    sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(s1), Server.HtmlEncode(s2)));
+                    sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(subject), Server.HtmlEncode(body)));
                     sb.Append("<div class=\"navi\">&gt;</div>");
                     sb.Append("</a>");
                     sb.Append("</div>");
@@ -386,29 +386,29 @@ public class Calendar : PageBaseS
                 }
 
                 // 文字列
-                string s1;
+                string subject;
                 if (!item.AlldayEvent)
                 {
-                    s1 = item.StartTime.ToShortTimeString() + "- " + item.Subject;
+                    subject = item.StartTime.ToShortTimeString() + "- " + item.Subject;
                 }
                 else
                 {
-                    s1 = "終日 " + item.Subject;
+                    subject = "終日 " + item.Subject;
                 }
-                if (s1.Length > 37)
+                if (subject.Length > 37)
                 {
-                    s1 = s1.Substring(0, 37) + "...";
+                    subject = subject.Substring(0, 37) + "...";
                 }
-                string s2 = GetFirstLine(item.Description);
-                if (s2.Length > 37)
+                string body = GetFirstLine(item.Description);
+                if (body.Length > 37)
                 {
-                    s2 = s2.Substring(0, 37) + "...";
+                    body = body.Substring(0, 37) + "...";
                 }
 
                 // ボディ
                 sb.Append("<div class=\"body\">");
                 sb.Append(string.Format("<a href=\"Appnt.aspx?p={0}\">", _session.EncodeUniqueId(item.UniqueID)));
-                sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(s1), Server.HtmlEncode(s2)));
+                sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(subject), Server.HtmlEncode(body)));
                 sb.Append("<div class=\"navi\">&gt;</div>");
                 sb.Append("</a>");
                 sb.Append("</div>");
@@ -455,29 +455,29 @@ public class Calendar : PageBaseS
                 }
 
                 // 文字列
-                string s1;
+                string subject;
                 if (!item.AlldayEvent)
                 {
-                    s1 = item.StartTime.ToShortTimeString() + "- " + item.Subject;
+                    subject = item.StartTime.ToShortTimeString() + "- " + item.Subject;
                 }
                 else
                 {
-                    s1 = "終日 " + item.Subject;
+                    subject = "終日 " + item.Subject;
                 }
-                if (s1.Length > 37)
+                if (subject.Length > 37)
                 {
-                    s1 = s1.Substring(0, 37) + "...";
+                    subject = subject.Substring(0, 37) + "...";
                 }
-                string s2 = GetFirstLine(item.Description);
-                if (s2.Length > 37)
+                string body = GetFirstLine(item.Description);
+                if (body.Length > 37)
                 {
-                    s2 = s2.Substring(0, 37) + "...";
+                    body = body.Substring(0, 37) + "...";
                 }
 
                 // ボディ
                 sb.Append("<div class=\"body\">");
                 sb.Append(string.Format("<a href=\"Appnt.aspx?p={0}\">", _session.EncodeUniqueId(item.UniqueID)));
-                sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(s1), Server.HtmlEncode(s2)));
+                sb.Append(string.Format("<div class=\"main2\">{0}<br>{1}</div>", Server.HtmlEncode(subject), Server.HtmlEncode(body)));
                 sb.Append("<div class=\"navi\">&gt;</div>");
                 sb.Append("</a>");
                 sb.Append("</div>");

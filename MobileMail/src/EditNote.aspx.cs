@@ -41,7 +41,7 @@ public partial class EditNote : PageBaseS, IRequiresSessionState
             int cmd = this.GetFormInt("cmd");
 
             // 保存
-            if (cmd == 4)
+            if (cmd == CMD_SAVE)
             {
                 try
                 {
@@ -53,14 +53,14 @@ public partial class EditNote : PageBaseS, IRequiresSessionState
                         if (!_srv.UpdateNote(item))
                         {
                             // エラー表示
-                            LiteralError.Text = string.Format("<div class=\"err\">メモ情報の保存に失敗しました。</div>");
+                            LiteralError.Text = "<div class=\"err\">メモ情報の保存に失敗しました。</div>";
                             return;
                         }
                     }
                     else
                     {
                         // エラー表示
-                        LiteralError.Text = string.Format("<div class=\"err\">編集中のメモ情報をサーバーから取得できませんでした。保存に失敗しました。</div>");
+                        LiteralError.Text = "<div class=\"err\">編集中のメモ情報をサーバーから取得できませんでした。保存に失敗しました。</div>";
                         return;
                     }
                 }
@@ -162,7 +162,7 @@ public partial class EditNote : PageBaseS, IRequiresSessionState
         // 保存
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonCmd\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('EditNote.aspx{0}',{1})\">保存</a></p>", this.GetQueryParamString(), 4));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('EditNote.aspx{0}',{1})\">保存</a></p>", this.GetQueryParamString(), CMD_SAVE));
         sb.Append("</div>");
         sb.Append("</div>");
 

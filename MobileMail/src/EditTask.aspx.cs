@@ -38,11 +38,11 @@ public partial class EditTask : PageBaseS
 
         //  仕事情報保存ボタンがクリックされたとき
         if ( IsPosted() ) {
-            // The hidden "cmd" field is filled by the save link in GenCommand, which passes 4; any
+            // The hidden "cmd" field is filled by the save link in GenCommand, which passes CMD_SAVE; any
             // other value only redraws the form.
             int cmd = GetFormInt( "cmd" );
 
-            if ( cmd == 4 ) {
+            if ( cmd == CMD_SAVE ) {
                 // On success saveItem redirects and the rendering below never runs; it only runs
                 // after a validation or save error, with the message left in LiteralError.
                 saveItem( task );
@@ -185,9 +185,8 @@ public partial class EditTask : PageBaseS
         s.Append( "<div class=\"body\">" );
         s.Append( "<div class=\"button\">" );
         s.Append( "<div class=\"buttonCmd\">" );
-        // The 4 here must match the command value checked in Page_Load.
         s.Append( String.Format( "<p class=\"btn\"><a href=\"javascript:onAct('EditTask.aspx{0}',{1})\">保存</a></p>",
-            GetQueryParamString(), 4 ) );
+            GetQueryParamString(), CMD_SAVE ) );
         s.Append( "</div>" );
         s.Append( "</div>" );
         s.Append( "<div class=\"sep\">" );

@@ -39,7 +39,7 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
     protected void Page_Load(Object sender, EventArgs e) {
         if (IsPosted()) {
             int cmd = GetFormInt("cmd");
-            if (cmd == 2) {
+            if (cmd == CMD_FIND) {
                 // DDYearMonth packs year and month as year * 100 + month. For example, 123412
                 // splits into year 1234 and month 12.
                 int ym = GetFormInt("DDYearMonth");
@@ -115,7 +115,7 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
 	        sb.Append("</div>");
 	        sb.Append("<div class=\"button\">");
 	        sb.Append("<div class=\"buttonNavi\">");
-	        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindDate.aspx{0}',{1})\">&nbsp;検索&nbsp;</a></p>", GetQueryParamString(), (int)CMD_FIND));
+	        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindDate.aspx{0}',{1})\">&nbsp;検索&nbsp;</a></p>", GetQueryParamString(), CMD_FIND));
             sb.Append("</div>");
             sb.Append("</div>");
         sb.Append("</div>");
@@ -131,14 +131,14 @@ public class FindDate : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.I
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)CMD_FIND/*連絡先から検索*/));
+        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), CMD_FIND/*連絡先から検索*/));
         sb.Append("</div>");
         sb.Append("</div>");
         sb.Append("<div class=\"sep\">");
         sb.Append("</div>");
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)CMD_FINDG/*グローバル連絡帳から検索*/));
+        sb.Append(String.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), CMD_FINDG/*グローバル連絡帳から検索*/));
         sb.Append("</div>");
         sb.Append("</div>");
 

@@ -99,7 +99,7 @@ public partial class FindUser : PageBaseP
         Context.Items["ArchiveSearch"] = "";
 
         // 読み込み情報
-        Int32 pageNo = _session.PageNo * _pageSize;
+        Int32 startRecord = _session.PageNo * _pageSize;
 
         // 内線リスト
         if (_session.PageType == PageTypeEnum.FindDial)
@@ -113,7 +113,7 @@ public partial class FindUser : PageBaseP
             Int32 retCount = 0;
             _session.DialItems = _srv.GetDialList(_session.FindDialValue,
                                                     ApplicationUtility.GetConfigFindUserType(),
-                                                  pageNo,
+                                                  startRecord,
                                                   _pageSize,
                                                   ref retCount);
             Context.Items["Count"] = retCount;
@@ -126,7 +126,7 @@ public partial class FindUser : PageBaseP
 
             Int32 retCount = 0;
             _session.CompanyItems = _srv.GetCompanyList(_session.SearchDirVal,
-                                                        pageNo,
+                                                        startRecord,
                                                         _pageSize,
                                                         ref retCount);
             Context.Items["Count"] = retCount;
@@ -167,10 +167,10 @@ public partial class FindUser : PageBaseP
     /// <summary>
     /// 切替画面ナビゲータを作ります
     /// </summary>
-    /// <param name="selfix"></param>
+    /// <param name="currentPage"></param>
     /// <param name="maxpage"></param>
     /// <returns></returns>
-    protected String GenNavigator(Int32 selfix, Int32 maxpage)
+    protected String GenNavigator(Int32 currentPage, Int32 maxpage)
     {
         StringBuilder html = new StringBuilder();
 
@@ -181,8 +181,8 @@ public partial class FindUser : PageBaseP
             html.Append(@"<div class=""body"">");
 
             // 10ページ単位で処理
-            Int32 start = (selfix - 1) / 10 * 10 + 1;
-            Int32 end = (selfix - 1) / 10 * 10 + 10;
+            Int32 start = (currentPage - 1) / 10 * 10 + 1;
+            Int32 end = (currentPage - 1) / 10 * 10 + 10;
             if (end > maxpage)
             {
                 end = maxpage;
@@ -200,7 +200,7 @@ public partial class FindUser : PageBaseP
             // ページ番号
             for (Int32 i = start; i <= end; i++)
             {
-                if (i == selfix)
+                if (i == currentPage)
                 {
                     html.Append(String.Format("{0}&nbsp;", i));
                 }
@@ -247,26 +247,26 @@ public partial class FindUser : PageBaseP
 
         html.Append(@"<div class=""body"">");
 
-        String dialww;
-        String resow;
+        String dialClass;
+        String directoryClass;
         if (_session.ViewCarrier > 0)
         {
-            dialww = @"""hwfc dialw sbox l1""";
-            resow = @"""hwfc sbox l1""";
+            dialClass = @"""hwfc dialw sbox l1""";
+            directoryClass = @"""hwfc sbox l1""";
         }
         else
         {
-            dialww = @"""hwfc dialwd sbox l1""";
-            resow = @"""hwfc sbox l1""";
+            dialClass = @"""hwfc dialwd sbox l1""";
+            directoryClass = @"""hwfc sbox l1""";
         }
 
         html.Append(@"<div class=""middle"">");
         html.Append(String.Format(@"<div class={0} onclick=""callOLocat('FindUser.aspx?p={1}&f={2}');"">携帯</div>",
-                                    dialww,
+                                    dialClass,
                                     _session.EncodeDefaultParameter(PageTypeEnum.FindDial),
                                     GetPageTypeValue(PageTypeEnum.FindDial)));
         html.Append(String.Format(@"<div class={0} onclick=""callOLocat('FindUser.aspx?p={1}&f={2}');"">システム情報</div>",
-                                    resow,
+                                    directoryClass,
                                     _session.EncodeDefaultParameter(PageTypeEnum.Directory),
                                     GetPageTypeValue(PageTypeEnum.Directory)));
         html.Append(@"</div>");

@@ -49,7 +49,7 @@ public partial class FindUser : PageBaseS
             // CMD取得
             int cmd = base.GetFormInt("cmd");
             // 実行ボタン
-            if (cmd == (int)CMD_FIND)
+            if (cmd == CMD_FIND)
             {
                 type = base.GetFormInt("DDSelItem");
                 text = base.GetFormString("TextFind");
@@ -158,14 +158,14 @@ public partial class FindUser : PageBaseS
     {
         int maxRecordCount = ApplicationUtility.GetConfigMaxItemCount();
         bool outofrange = false;
-        LDAPAccountInfo[] ai = _srv.FindLdapUserList(findText, findType, maxRecordCount, ref outofrange);
+        LDAPAccountInfo[] accounts = _srv.FindLdapUserList(findText, findType, maxRecordCount, ref outofrange);
 
         StringBuilder sb = new StringBuilder();
 
         sb.Append("<list>");
         sb.Append("<div class=\"head\">検索結果</div>");
 
-        if (ai == null)
+        if (accounts == null)
         {
             //　アカウント情報の取得に失敗した時
             sb.Append("<div class=\"err\">ユーザー情報を正しく取得できませんでした。</div>");
@@ -174,7 +174,7 @@ public partial class FindUser : PageBaseS
         {
             // ユーザーリストの生成
             int vCount = 0;
-            foreach (LDAPAccountInfo info in ai)
+            foreach (LDAPAccountInfo info in accounts)
             {
                 // 初期で表示したダイアログを表示させないように自身を除外する
                 // 他ユーザーの予定表にアクセスができないユーザーを除外する
@@ -240,7 +240,7 @@ public partial class FindUser : PageBaseS
                 sb.Append("<div class=\"label\" style=\"padding-left:2px\">");
                 sb.Append("<div class=\"button\">");
                 sb.Append("<div class=\"buttonCmd\">");
-                sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindUser.aspx{0}',{1})\">検 索</a></p>", GetQueryParamString(), (int)CMD_FIND));
+                sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindUser.aspx{0}',{1})\">検 索</a></p>", GetQueryParamString(), CMD_FIND));
                 sb.Append("</div>");
                 sb.Append("</div>");
                 sb.Append("</div>");
@@ -264,7 +264,7 @@ public partial class FindUser : PageBaseS
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), (int)CMD_FIND));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), CMD_FIND));
         sb.Append("</div>");
         sb.Append("</div>");
 
@@ -273,7 +273,7 @@ public partial class FindUser : PageBaseS
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonAction\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), (int)CMD_FINDG));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), CMD_FINDG));
         sb.Append("</div>");
         sb.Append("</div>");
 
@@ -289,7 +289,7 @@ public partial class FindUser : PageBaseS
     {
         StringBuilder sb = new StringBuilder();
 
-        sb.Append(string.Format("<select name=\"DDSelItem\" class=\"vh\">"));
+        sb.Append("<select name=\"DDSelItem\" class=\"vh\">");
         sb.Append(string.Format("<option value=\"0\"{0}>表示名</option>", v == 0 ? " selected" : ""));
         sb.Append(string.Format("<option value=\"1\"{0}>姓</option>", v == 1 ? " selected" : ""));
         sb.Append(string.Format("<option value=\"2\"{0}>名</option>", v == 2 ? " selected" : ""));

@@ -322,7 +322,7 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
                 sb.Append("<div class=\"frow\">");
                 sb.Append("<div class=\"labelt bold\">場所:</div>");
-                sb.Append(string.Format("<div class=\"data\">{0}</div>", Server.HtmlEncode(msg.Loction)));
+                sb.Append(string.Format("<div class=\"data\">{0}</div>", Server.HtmlEncode(msg.Location)));
                 sb.Append("</div>");
 
                 sb.Append("<div class=\"frow\">");

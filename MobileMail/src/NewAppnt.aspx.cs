@@ -45,9 +45,8 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
         {
             // 保存
             int cmd = GetFormInt("cmd");
-            // 4 is the command that the Save button passes to onAct in GenCommand. Keep the two
-            // values in step.
-            if(cmd == 4){
+            // CMD_SAVE is the command that the Save button passes to onAct in GenCommand.
+            if(cmd == CMD_SAVE){
                 saveItem(item);
             }
         }
@@ -267,7 +266,7 @@ public partial class NewAppnt : PageBaseS, IRequiresSessionState
         sb.Append("<div class=\"buttonCmd\">");
         // actUrl keeps the current query string, so a post from a mail-based page still carries
         // its parameters.
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('{0}',{1})\">保存</a></p>", actUrl, 4));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('{0}',{1})\">保存</a></p>", actUrl, CMD_SAVE));
         sb.Append("</div>");
         sb.Append("</div>");
 

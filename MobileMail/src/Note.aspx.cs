@@ -55,9 +55,9 @@ public class Note : PageBaseS, System.Web.SessionState.IRequiresSessionState
 
     protected void Page_Load(object sender, System.EventArgs e)
     {
-        int cmd = GetQueryInt("del");
+        int del = GetQueryInt("del");
 
-        if (cmd == 1)
+        if (del == 1)
         {
             _srv.DeleteNote(_session.UniqueId);
             Response.Redirect(GenerateAbsoluteUrl("Notes.aspx") + "?p=" + this.UrlDefaultParameter);

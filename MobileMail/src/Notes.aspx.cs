@@ -25,21 +25,21 @@ public partial class Notes : PageBaseS
 	protected void Page_Load(object sender, EventArgs e)
 	{
 		// ページ番号が指定するレコードの順番を算出
-		int _startRecord = _session.PageNo * _pageSize;
+		int startRecord = _session.PageNo * _pageSize;
 
 		//メモを取得して返す
 		bool hasNext = false;
 		// hasNext is passed by reference and set by the service; it starts as false so it has a
 		// value even if the service leaves it unchanged.
-		NoteItem[] items = _srv.GetNoteList(_startRecord, _pageSize, ref hasNext);
+		NoteItem[] items = _srv.GetNoteList(startRecord, _pageSize, ref hasNext);
 		// When the requested page is past the last note, for example page 2 with 20 notes and a
 		// page size of 10, the page steps back one and is fetched once more.
-		if (items.Length == 0 && _startRecord > 0)
+		if (items.Length == 0 && startRecord > 0)
 		{
 			//余りが割り切れずにページ数を超えた場合はページ数を１つ戻す
 			_session.PageNo = _session.PageNo - 1;
-			_startRecord = _session.PageNo * _pageSize;
-			items = _srv.GetNoteList(_startRecord, _pageSize, ref hasNext);
+			startRecord = _session.PageNo * _pageSize;
+			items = _srv.GetNoteList(startRecord, _pageSize, ref hasNext);
 		}
 
 		// The header uses the hasNext value from the last fetch, so the arrows match the page
@@ -170,10 +170,10 @@ public partial class Notes : PageBaseS
 			{
 				// Only the first line of the note body is listed, cut to 37 characters plus "...",
 				// so a 50-character line shows its first 37 characters followed by the dots.
-				string mojiretsu = GetFirstLine(item.Description);
-				if (mojiretsu.Length > 37)
+				string firstLine = GetFirstLine(item.Description);
+				if (firstLine.Length > 37)
 				{
-					mojiretsu = mojiretsu.Substring(0, 37) + "...";
+					firstLine = firstLine.Substring(0, 37) + "...";
 				}
 
 				sb.Append("<div class=\"body\">");
@@ -182,7 +182,7 @@ public partial class Notes : PageBaseS
 				sb.Append("<a href=\"" + "Note.aspx?p=" + this._session.EncodeUniqueId(item.UniqueID) + "\">");
 				// The update time is shifted by nine hours before display, and the excerpt is
 				// HTML-encoded because it is user text.
-				sb.Append(String.Format("<div class=\"main2\">{0}<br>{1}<br></div>", item.Updated.AddHours(9).ToString(), Server.HtmlEncode(mojiretsu)));
+				sb.Append(String.Format("<div class=\"main2\">{0}<br>{1}<br></div>", item.Updated.AddHours(9).ToString(), Server.HtmlEncode(firstLine)));
 				sb.Append("<div class=\"navi\">&gt;</div>");
 				sb.Append("</a>");
 				sb.Append("</div>");
@@ -201,14 +201,14 @@ public partial class Notes : PageBaseS
 
 		// CRLF is turned into LF first so a Windows line ending leaves no trailing CR on the first
 		// line.
-		string listS = s.Replace("\r\n", "\n");
-		string[] rowStr = listS.Split('\n');
+		string text = s.Replace("\r\n", "\n");
+		string[] lines = text.Split('\n');
 
 		// The loop returns on its first pass; Split always yields at least one element, so an
 		// empty body returns an empty string.
-		for (i = 0; i < rowStr.Length; i++)
+		for (i = 0; i < lines.Length; i++)
 		{
-			return rowStr[i];
+			return lines[i];
 		}
 
 		return "";

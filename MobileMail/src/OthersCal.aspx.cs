@@ -48,13 +48,13 @@ public partial class OthersCal : PageBaseS
         bool old = _session.PageType == PageTypeEnum.PageTypeEnumOtherPastCalendar;
 
         // 読み込み情報
-        DateTime stdDate = DateTime.Today;
-        DateTime endDate = stdDate.AddDays(32);
+        DateTime startDate = DateTime.Today;
+        DateTime endDate = startDate.AddDays(32);
 
         // 過去情報の場合
         if (old)
         {
-            stdDate = stdDate.AddDays(-30);
+            startDate = startDate.AddDays(-30);
             endDate = DateTime.Today;
         }
 
@@ -66,7 +66,7 @@ public partial class OthersCal : PageBaseS
         if (_srv.CanAccessOthersAppointment(_session.OtherUserName) == true)
         {
             items = _srv.GetOthersAppointmentList(_session.OtherUserName,
-                                                    stdDate, endDate, old,
+                                                    startDate, endDate, old,
                                                     begin, _pageSize,
                                                     ref retLeft);
         }
@@ -232,7 +232,6 @@ public partial class OthersCal : PageBaseS
             DateTime currDate = DateTime.MinValue;
             foreach (AppointmentItem item in items)
             {
-                String id = item.UniqueID;
 
                 // 日付が変わったらヘッダー表示
                 if (item.StartTime.Date != currDate)
@@ -276,7 +275,7 @@ public partial class OthersCal : PageBaseS
                 if (!item.Private)
                 {
                     html.Append(String.Format(@"<a href=""Appnt.aspx?p={0}"">",
-                                                _session.EncodeUniqueId(id)));
+                                                _session.EncodeUniqueId(item.UniqueID)));
                 }
 
                 html.Append(String.Format(@"<div class=""main2"">{0}<br>{1}</div>",
@@ -300,10 +299,10 @@ public partial class OthersCal : PageBaseS
 
     private String GetFirstLine(String s)
     {
-        String[] strs = s.Replace("\r\n", "\n").Split(new Char[] { '\n' });
-        if (strs.Length > 0)
+        String[] lines = s.Replace("\r\n", "\n").Split(new Char[] { '\n' });
+        if (lines.Length > 0)
         {
-            return strs[0];
+            return lines[0];
         }
         return "";
     }

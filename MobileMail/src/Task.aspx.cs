@@ -49,8 +49,6 @@ public class Task : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequ
 
     protected void Page_Load(object sender, System.EventArgs e)
     {
-        object disable_edit = ApplicationUtility.GetDisableEditTaskFlag();
-
         LiteralHeader.Text = GenHeader();
         LiteralNavigator.Text = GenNavigator();
         LiteralArchive.Text = GenArchive();
@@ -141,17 +139,17 @@ public class Task : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequ
         if (task != null)
         {
             // 開始日が設定されていなければ「なし」とする
-            string ssDate = "なし";
+            string startDate = "なし";
             if (task.StartDate != DateTime.MinValue)
             {
-                ssDate = task.StartDate.ToShortDateString();
+                startDate = task.StartDate.ToShortDateString();
             }
 
             // 日時が設定されていなければ「なし」とする
-            string lsDate = "なし";
+            string limitDate = "なし";
             if (task.LimitDate != DateTime.MinValue)
             {
-                lsDate = task.LimitDate.ToShortDateString();
+                limitDate = task.LimitDate.ToShortDateString();
             }
 
             sb.Append("<div class=\"frow\">");
@@ -160,11 +158,11 @@ public class Task : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IRequ
             sb.Append("</div>");
             sb.Append("<div class=\"frow\">");
             sb.Append("<div class=\"label\">期限:</div>");
-            sb.Append(string.Format("<div class=\"label\">{0}</div>", Server.HtmlEncode(lsDate)));
+            sb.Append(string.Format("<div class=\"label\">{0}</div>", Server.HtmlEncode(limitDate)));
             sb.Append("</div>");
             sb.Append("<div class=\"frow\">");
             sb.Append("<div class=\"label\">開始日:</div>");
-            sb.Append(string.Format("<div class=\"label\">{0}</div>", Server.HtmlEncode(ssDate)));
+            sb.Append(string.Format("<div class=\"label\">{0}</div>", Server.HtmlEncode(startDate)));
             sb.Append("</div>");
             sb.Append("<div class=\"frow\">");
             sb.Append("<div class=\"label\">進捗:</div>");

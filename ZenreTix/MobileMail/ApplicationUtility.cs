@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using MobileMail;
 using System.Configuration;
 using System.Text;
 
@@ -23,7 +22,7 @@ namespace ZenreTix.MobileMail {
 
         public static string AppSessionImapServerPort { get { return "AppSessionImapServerPort"; } }
 
-        public static string AppSessionSmptServerName { get { return "AppSessionSmtpServerName"; } }
+        public static string AppSessionSmtpServerName { get { return "AppSessionSmtpServerName"; } }
 
         public static string AppSessionSmtpServerPort { get { return "AppSessionSmtpServerPort"; } }
 

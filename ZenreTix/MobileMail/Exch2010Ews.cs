@@ -50,7 +50,7 @@ namespace ZenreTix.MobileMail
         private string _userName = "";
         private string _password = "";
         private string _domainUserName="";
-        private string _exchangeAliasName = "";
+        private string _mailboxAddress = "";
 
         public Exch2010Ews(string domain, string dcserver, string userName, string password)
         {
@@ -90,7 +90,7 @@ namespace ZenreTix.MobileMail
             }
             // The OOF methods use this address as the mailbox identifier. Initialize must succeed
             // before GetOOFState or UpdateOOFState is called, or they query with an empty string.
-            _exchangeAliasName = ldapAccount.EmailAddress;
+            _mailboxAddress = ldapAccount.EmailAddress;
             return true;
         }
 
@@ -152,30 +152,30 @@ namespace ZenreTix.MobileMail
             // SEARCHED_DATE_START < イベントの終了時刻 ≦ SEARCHED_DATE_END
             // イベントの開始時刻 < SEARCHED_DATE_START かつ SEARCHED_DATE_END < イベントの終了時刻
             
-            SearchFilter.SearchFilterCollection str1 = new SearchFilter.SearchFilterCollection(
+            SearchFilter.SearchFilterCollection startsInRange = new SearchFilter.SearchFilterCollection(
                 LogicalOperator.And, 
                 new SearchFilter.IsGreaterThanOrEqualTo(AppointmentSchema.Start, startDate),
                 new SearchFilter.IsLessThan(AppointmentSchema.Start, endDate)
                 );
-            SearchFilter.SearchFilterCollection str2 = new SearchFilter.SearchFilterCollection(
+            SearchFilter.SearchFilterCollection endsInRange = new SearchFilter.SearchFilterCollection(
                     LogicalOperator.And,
                     new SearchFilter.IsGreaterThan(AppointmentSchema.End, startDate),
                     new SearchFilter.IsLessThanOrEqualTo(AppointmentSchema.End, endDate)
                     );
-            SearchFilter.SearchFilterCollection str3 = new SearchFilter.SearchFilterCollection(
+            SearchFilter.SearchFilterCollection spansRange = new SearchFilter.SearchFilterCollection(
                     LogicalOperator.And,
                     new SearchFilter.IsLessThan(AppointmentSchema.Start, startDate),
                     new SearchFilter.IsGreaterThan(AppointmentSchema.End, endDate)
                     );
-            // An appointment overlaps the range when it starts inside it (str1), ends inside it
-            // (str2), or spans it completely (str3). For a range of 10:00–12:00: a 9:00–13:00 item
-            // matches only str3, a 9:00–12:00 item matches str2 because its end is inclusive, and
-            // an item starting at exactly 12:00 matches none.
-            SearchFilter.SearchFilterCollection sfCustomer = new SearchFilter.SearchFilterCollection(
+            // An appointment overlaps the range when it starts inside it (startsInRange), ends inside
+            // it (endsInRange), or spans it completely (spansRange). For a range of 10:00–12:00: a
+            // 9:00–13:00 item matches only spansRange, a 9:00–12:00 item matches endsInRange because
+            // its end is inclusive, and an item starting at exactly 12:00 matches none.
+            SearchFilter.SearchFilterCollection rangeFilter = new SearchFilter.SearchFilterCollection(
                 LogicalOperator.Or,
-                str1,
-                str2,
-                str3
+                startsInRange,
+                endsInRange,
+                spansRange
                 );
  
 
@@ -187,7 +187,7 @@ namespace ZenreTix.MobileMail
 
             do
             {
-                findResults = _service.FindItems(WellKnownFolderName.Calendar, sfCustomer, view);
+                findResults = _service.FindItems(WellKnownFolderName.Calendar, rangeFilter, view);
                 
                 if (findResults.Items.Count > 0)
                 {
@@ -218,7 +218,7 @@ namespace ZenreTix.MobileMail
                         item.Subject = NormalizeString(appointment.Subject);
                         item.Description = NormalizeString(appointment.Body.Text);
                         item.AlldayEvent = appointment.IsAllDayEvent;
-                        item.Private = appointment.Sensitivity == Sensitivity.Private ? true : false;
+                        item.Private = appointment.Sensitivity == Sensitivity.Private;
                         item.Normalize();
 
                         appointments.Add(item);
@@ -271,26 +271,26 @@ namespace ZenreTix.MobileMail
                 // SEARCHED_DATE_START < イベントの終了時刻 ≦ SEARCHED_DATE_END
                 // イベントの開始時刻 < SEARCHED_DATE_START かつ SEARCHED_DATE_END < イベントの終了時刻
 
-                SearchFilter.SearchFilterCollection str1 = new SearchFilter.SearchFilterCollection(
+                SearchFilter.SearchFilterCollection startsInRange = new SearchFilter.SearchFilterCollection(
                     LogicalOperator.And,
                     new SearchFilter.IsGreaterThanOrEqualTo(AppointmentSchema.Start, startDate),
                     new SearchFilter.IsLessThan(AppointmentSchema.Start, endDate)
                     );
-                SearchFilter.SearchFilterCollection str2 = new SearchFilter.SearchFilterCollection(
+                SearchFilter.SearchFilterCollection endsInRange = new SearchFilter.SearchFilterCollection(
                         LogicalOperator.And,
                         new SearchFilter.IsGreaterThan(AppointmentSchema.End, startDate),
                         new SearchFilter.IsLessThanOrEqualTo(AppointmentSchema.End, endDate)
                         );
-                SearchFilter.SearchFilterCollection str3 = new SearchFilter.SearchFilterCollection(
+                SearchFilter.SearchFilterCollection spansRange = new SearchFilter.SearchFilterCollection(
                         LogicalOperator.And,
                         new SearchFilter.IsLessThan(AppointmentSchema.Start, startDate),
                         new SearchFilter.IsGreaterThan(AppointmentSchema.End, endDate)
                         );
-                SearchFilter.SearchFilterCollection sfCustomer = new SearchFilter.SearchFilterCollection(
+                SearchFilter.SearchFilterCollection rangeFilter = new SearchFilter.SearchFilterCollection(
                     LogicalOperator.Or,
-                    str1,
-                    str2,
-                    str3
+                    startsInRange,
+                    endsInRange,
+                    spansRange
                     );
 
 
@@ -305,7 +305,7 @@ namespace ZenreTix.MobileMail
                         new Mailbox(emailAddress));
                         
 
-                    findResults = _service.FindItems(folderId, sfCustomer, view);
+                    findResults = _service.FindItems(folderId, rangeFilter, view);
 
                     if (findResults.Items.Count > 0)
                     {
@@ -328,7 +328,7 @@ namespace ZenreTix.MobileMail
                             item.Subject = NormalizeString(appointment.Subject);
                             item.Description = NormalizeString(appointment.Body.Text);
                             item.AlldayEvent = appointment.IsAllDayEvent;
-                            item.Private = appointment.Sensitivity == Sensitivity.Private ? true : false;
+                            item.Private = appointment.Sensitivity == Sensitivity.Private;
                             item.Normalize();
 
                             appointments.Add(item);
@@ -403,7 +403,7 @@ namespace ZenreTix.MobileMail
                 item.Subject = NormalizeString(appointment.Subject);
                 item.Description = NormalizeString(appointment.Body.Text);
                 item.AlldayEvent = appointment.IsAllDayEvent;
-                item.Private = appointment.Sensitivity == Sensitivity.Private ? true : false;
+                item.Private = appointment.Sensitivity == Sensitivity.Private;
                 item.Normalize();
             }
             catch (Exception ex)
@@ -423,7 +423,6 @@ namespace ZenreTix.MobileMail
             {
                 string emailAddress = GetLdapPrimaryEmailAddress(userName);
 
-                List<AppointmentItem> appointments = new List<AppointmentItem>();
                 // A view of one item is enough, because only the access check matters here. The
                 // found item itself is never used.
                 ItemView view = new ItemView(1);
@@ -463,7 +462,7 @@ namespace ZenreTix.MobileMail
                 item.Subject = NormalizeString(appointment.Subject);
                 item.Description = NormalizeString(appointment.Body.Text);
                 item.AlldayEvent = appointment.IsAllDayEvent;
-                item.Private = appointment.Sensitivity == Sensitivity.Private ? true : false;
+                item.Private = appointment.Sensitivity == Sensitivity.Private;
                 item.Normalize();
 
             }
@@ -566,10 +565,10 @@ namespace ZenreTix.MobileMail
                 deSearch.PropertiesToLoad.Add("cn");
                 // FindOne returns null when no account matches, and the method then returns null
                 // with no log line.
-                SearchResult results = deSearch.FindOne();
-                if (results != null)
+                SearchResult result = deSearch.FindOne();
+                if (result != null)
                 {
-                    using DirectoryEntry oDE = results.GetDirectoryEntry();
+                    using DirectoryEntry oDE = result.GetDirectoryEntry();
 
 
                     ldapAccount = new LDAPAccountInfo();
@@ -605,11 +604,11 @@ namespace ZenreTix.MobileMail
                 using DirectorySearcher deSearch = new DirectorySearcher(de);
                 deSearch.Filter = "(&(objectClass=user)(SAMAccountName=" + EscapeLdapFilterValue(userName) + "))";
                 deSearch.PropertiesToLoad.Add("cn");
-                SearchResult results = deSearch.FindOne();
+                SearchResult result = deSearch.FindOne();
 
-                if (results != null)
+                if (result != null)
                 {
-                    using DirectoryEntry oDE = results.GetDirectoryEntry();
+                    using DirectoryEntry oDE = result.GetDirectoryEntry();
                     emailAddress = GetPrimaryAddress(oDE);
                 }
 
@@ -635,9 +634,9 @@ namespace ZenreTix.MobileMail
             string[] elements = _domain.Split('.');
 
 
-            foreach (string top in elements)
+            foreach (string component in elements)
             {
-                adsPath = adsPath + ",dc=" + top;
+                adsPath = adsPath + ",dc=" + component;
             }
 
 
@@ -711,10 +710,9 @@ namespace ZenreTix.MobileMail
             // in the folder is listed.
             if (findText != String.Empty)
             {
-                string text = findText;
                 // Converts hiragana input to katakana so that it matches reading fields stored in
                 // katakana, while the plain name fields are still searched with the original text.
-                string textKana = Microsoft.VisualBasic.Strings.StrConv(text, Microsoft.VisualBasic.VbStrConv.Katakana, 0);
+                string textKana = Microsoft.VisualBasic.Strings.StrConv(findText, Microsoft.VisualBasic.VbStrConv.Katakana, 0);
                 switch (findType)
                 {
                     case 0:	//全て
@@ -764,7 +762,7 @@ namespace ZenreTix.MobileMail
                 }
 
 
-                // Each page is reused. startPos paging is not applied here; maxCount alone limits
+                // Pages are read in turn. startPos paging is not applied here; maxCount alone limits
                 // the result.
                 foreach (Contact contact in findResults.Items.OfType<Contact>())
                 {
@@ -1028,9 +1026,7 @@ namespace ZenreTix.MobileMail
         }
         public ContactItem GetContact(string uid)
         {
-            ContactItem contactItem;
-
-            contactItem = null;
+            ContactItem contactItem = null;
 
 
             try
@@ -1102,12 +1098,12 @@ namespace ZenreTix.MobileMail
 
                         if (task.StartDate != null)
                         {
-                            item.StartDate = task.StartDate ?? task.StartDate.Value;
+                            item.StartDate = task.StartDate.Value;
                         }
 
                         if (task.DueDate != null)
                         {
-                            item.LimitDate = task.DueDate ?? task.DueDate.Value;
+                            item.LimitDate = task.DueDate.Value;
                         }
                         item.Subject = NormalizeString(task.Subject);
                         item.Description = "";
@@ -1145,23 +1141,23 @@ namespace ZenreTix.MobileMail
 
                 if (task.StartDate != null)
                 {
-                    item.StartDate = task.StartDate ?? task.StartDate.Value;
+                    item.StartDate = task.StartDate.Value;
                 }
 
                 if (task.DueDate != null)
                 {
-                    item.LimitDate = task.DueDate ?? task.DueDate.Value;
+                    item.LimitDate = task.DueDate.Value;
                 }
                 item.Subject = NormalizeString(task.Subject);
                 item.Description = NormalizeString(task.Body.Text);
 
                 // EWS reports PercentComplete as 0–100, while Progress holds a fraction. For
                 // example, 50 becomes 0.5.
-                item.Progress = (double)task.PercentComplete / (double)100;
+                item.Progress = task.PercentComplete / 100;
 
                 // Status is passed on as the raw TaskStatus enum value. UpdateTask casts it back,
                 // so both sides must use the same numbering.
-                item.Status = (int)(task.Status);
+                item.Status = (int)task.Status;
 
             }
             catch (Exception ex)
@@ -1185,7 +1181,7 @@ namespace ZenreTix.MobileMail
 
                 // Converts the fraction back to a percentage. For example, 0.25 becomes 25. Values
                 // outside 0–100 are rejected by the server, and the catch turns that into false.
-                task.PercentComplete = item.Progress * (double)100;
+                task.PercentComplete = item.Progress * 100;
                 task.Status = (TaskStatus)item.Status;
                 task.Update(ConflictResolutionMode.AutoResolve);
 
@@ -1415,7 +1411,7 @@ namespace ZenreTix.MobileMail
                         if(message.HasAttachments){
                                 // This costs one extra bind per message with attachments, because
                                 // attachment details are not part of the FindItems result.
-                                envelope.IsRmsMessage =isRmsMessage(message.Id.UniqueId);
+                                envelope.IsRmsMessage =IsRmsMessage(message.Id.UniqueId);
                         }
                         envelope.Normalize();
 
@@ -1433,7 +1429,7 @@ namespace ZenreTix.MobileMail
 
             return envelopes;
         }
-        private bool isRmsMessage(string uid)
+        private bool IsRmsMessage(string uid)
         {
             try
             {
@@ -1518,7 +1514,7 @@ namespace ZenreTix.MobileMail
                     // meeting response or cancellation opens without them.
                     MeetingRequest meetingRequest = (MeetingRequest)emailMessage;
 
-                    message.Loction = meetingRequest.Location;
+                    message.Location = meetingRequest.Location;
                     message.StartTime = meetingRequest.Start;
                     message.EndTime = meetingRequest.End;
                     message.AlldayEvent = meetingRequest.IsAllDayEvent;
@@ -1534,15 +1530,12 @@ namespace ZenreTix.MobileMail
 
         public EmailMessage GetCdoMailMessage(ExchangeService service, string uid, string folderName)
         {
-            EmailMessage message = new EmailMessage(service);
-
-            return message;
+            return new EmailMessage(service);
         }
 
         public MailAttachmentItem GetMailAttachment(string uid, string folderName, int pos)
         {
-            MailAttachmentItem attachment = null;
-            return attachment;
+            return null;
 
         }
         public bool SetSeenFlag(string uid, string folderName, bool flag)
@@ -1591,10 +1584,10 @@ namespace ZenreTix.MobileMail
         }
         private MailAddressItem ParseEmailAddress(EmailAddress address)
         {
-            MailAddressItem mailAddresse = new MailAddressItem();
-            mailAddresse.EmailAddress = address.Address;
-            mailAddresse.Name = address.Name;
-            return mailAddresse;
+            MailAddressItem mailAddress = new MailAddressItem();
+            mailAddress.EmailAddress = address.Address;
+            mailAddress.Name = address.Name;
+            return mailAddress;
         }
         /// <summary>
         /// Returns the text inside the first pair of delimiters and the rest after it. For example,
@@ -1606,14 +1599,14 @@ namespace ZenreTix.MobileMail
             value = "";
             try
             {
-                int index1 = str.IndexOf(startDelimit);
-                if (index1 < 0)
+                int startIndex = str.IndexOf(startDelimit);
+                if (startIndex < 0)
                 {
                     return "";
                 }
-                int index2 = str.IndexOf(endDelimit, index1 + 1);
-                value = str.Substring(index1 + 1, index2 - index1 - 1);
-                return str.Substring(index2 + 1);
+                int endIndex = str.IndexOf(endDelimit, startIndex + 1);
+                value = str.Substring(startIndex + 1, endIndex - startIndex - 1);
+                return str.Substring(endIndex + 1);
             }
             catch (Exception ex)
             {
@@ -1631,19 +1624,19 @@ namespace ZenreTix.MobileMail
             value = "";
             try
             {
-                int index2 = str.LastIndexOf(endDelimit);
-                if (index2 < 0)
+                int endIndex = str.LastIndexOf(endDelimit);
+                if (endIndex < 0)
                 {
                     return "";
 
                 }
-                int index1 = str.LastIndexOf(startDelimit, index2 - 1);
-                if (index1 < 0)
+                int startIndex = str.LastIndexOf(startDelimit, endIndex - 1);
+                if (startIndex < 0)
                 {
                     return "";
                 }
-                value = str.Substring(index1 + 1, index2 - index1 - 1);
-                return str.Substring(0, index1);
+                value = str.Substring(startIndex + 1, endIndex - startIndex - 1);
+                return str.Substring(0, startIndex);
             }
             catch (Exception ex)
             {
@@ -1713,9 +1706,9 @@ namespace ZenreTix.MobileMail
             message.Subject = NormalizeString(subject);
             message.Body = new MessageBody(BodyType.Text, NormalizeString(textBody));
 
-            foreach (string set in sendto)
+            foreach (string entry in sendto)
             {
-                string addr = set.Trim();
+                string addr = entry.Trim();
                 if (addr != string.Empty)
                 {
                     message.ToRecipients.Add(addr);
@@ -1723,18 +1716,18 @@ namespace ZenreTix.MobileMail
 
             }
 
-            foreach (string set in cc)
+            foreach (string entry in cc)
             {
-                string addr = set.Trim();
+                string addr = entry.Trim();
                 if (addr != string.Empty)
                 {
                     message.CcRecipients.Add(addr);
                 }
             }
 
-            foreach (string set in bcc)
+            foreach (string entry in bcc)
             {
-                string addr = set.Trim();
+                string addr = entry.Trim();
                 if (addr != string.Empty)
                 {
                     message.BccRecipients.Add(addr);
@@ -1776,11 +1769,11 @@ namespace ZenreTix.MobileMail
             // the depth, with 0 for each root.
             var sentItems = Folder.Bind(_service, WellKnownFolderName.SentItems);
 
-            GetAllSubFoldersHref(((ServiceId)sentItems.Id).UniqueId, result, 0);
+            GetAllSubFoldersHref(sentItems.Id.UniqueId, result, 0);
 
             var inbox = Folder.Bind(_service, WellKnownFolderName.Inbox);
 
-            GetAllSubFoldersHref(((ServiceId)inbox.Id).UniqueId, result, 0);
+            GetAllSubFoldersHref(inbox.Id.UniqueId, result, 0);
 
             return result;
         }
@@ -1816,7 +1809,7 @@ namespace ZenreTix.MobileMail
         {
             return GetConfigString("LogFolder");
         }
-        private string GetConfigCalenderFolderName()
+        private string GetConfigCalendarFolderName()
         {
             string result = GetConfigString("CalendarFolderName");
             if (result == string.Empty)
@@ -1863,19 +1856,19 @@ namespace ZenreTix.MobileMail
             sb.Append(value.Replace("'", "''"));
             return sb.ToString();
         }
-        private string GetPrimaryAddress(DirectoryEntry o)
+        private string GetPrimaryAddress(DirectoryEntry entry)
         {
             try
             {
-                PropertyValueCollection pp = o.Properties["proxyAddresses"];
-                foreach (string p in pp)
+                PropertyValueCollection proxyAddresses = entry.Properties["proxyAddresses"];
+                foreach (string proxyAddress in proxyAddresses)
                 {
                     // The check is case-sensitive, because in proxyAddresses the upper-case
                     // "SMTP:" prefix marks the primary address and lower-case "smtp:" marks
                     // secondary ones.
-                    if (p.StartsWith("SMTP:"))
+                    if (proxyAddress.StartsWith("SMTP:"))
                     {
-                        return p.Substring(5);
+                        return proxyAddress.Substring(5);
                     }
 
                 }
@@ -1888,21 +1881,21 @@ namespace ZenreTix.MobileMail
         }
         public bool GetOOFState()
         {
-            OofSettings oof = _service.GetUserOofSettings(_exchangeAliasName);
-            return oof.State == OofState.Enabled ? true : false;
+            OofSettings oof = _service.GetUserOofSettings(_mailboxAddress);
+            return oof.State == OofState.Enabled;
         }
 
         public bool UpdateOOFState(bool newState)
         {
             try
             {
-                OofSettings oof = _service.GetUserOofSettings(_exchangeAliasName);
+                OofSettings oof = _service.GetUserOofSettings(_mailboxAddress);
 
                 // Only the state changes. The reply messages and schedule already stored on the
                 // server are written back unchanged.
                 oof.State = (newState ? OofState.Enabled : OofState.Disabled);
 
-                _service.SetUserOofSettings(_exchangeAliasName, oof);
+                _service.SetUserOofSettings(_mailboxAddress, oof);
 
 
             }

@@ -40,7 +40,7 @@ namespace ZenreTix.MobileMail
         private void LogEntryToLogFile(string fileNamePrefix, string message, string typePrefix)
         {
             DateTime now = DateTime.Now;
-            string path = string.Concat(new object[] { fileNamePrefix, "-", now.Year, "-", now.Month.ToString("00"), "-", now.Day.ToString("00"), ".log" });
+            string path = string.Concat(fileNamePrefix, "-", now.Year, "-", now.Month.ToString("00"), "-", now.Day.ToString("00"), ".log");
             path = Path.Combine(_baseFolder, path);
             lock (_lockObject)
             {
@@ -323,47 +323,47 @@ namespace ZenreTix.MobileMail
 
     public class Service2010
     {
-        private Exch2010Ews _cdo;
+        private Exch2010Ews _ews;
         private string _url = "";
 
         public bool CanAccessOthersAppointment(string userName)
         {
-            return (this._cdo != null) && this._cdo.CanAccessOthersAppointment(userName);
+            return (this._ews != null) && this._ews.CanAccessOthersAppointment(userName);
         }
 
         public bool CreateAppointment(AppointmentItem item)
         {
-            return this._cdo.CreateAppointment(item);
+            return this._ews.CreateAppointment(item);
         }
 
         public LDAPAccountInfo GetLdapAccountInfo(string userName)
         {
-            return this._cdo.GetLdapAccountInfo(userName);
+            return this._ews.GetLdapAccountInfo(userName);
         }
 
         public bool DeleteMailMessage(string uid, string folderName)
         {
-            return this._cdo.DeleteMailMessage(uid, folderName);
+            return this._ews.DeleteMailMessage(uid, folderName);
         }
 
         public bool DeleteMailMessages(string[] uids, string folderName)
         {
-            bool flag = true;
-            foreach (string str in uids)
+            bool result = true;
+            foreach (string uid in uids)
             {
-                flag &= this._cdo.DeleteMailMessage(str, folderName);
+                result &= this._ews.DeleteMailMessage(uid, folderName);
             }
-            return flag;
+            return result;
         }
 
         public bool DeleteNote(string uid)
         {
-            return this._cdo.DeleteNote(uid);
+            return this._ews.DeleteNote(uid);
         }
 
         public FolderItem[] GetMailboxFolders()
         {
-            return this._cdo.GetMailboxFolders().ToArray();
+            return this._ews.GetMailboxFolders().ToArray();
         }
 
         private static int ComparePastAppointments(AppointmentItem r1, AppointmentItem r2)
@@ -378,12 +378,12 @@ namespace ZenreTix.MobileMail
 
         public string GetFullFolderName(string folderUniqueId)
         {
-            return this._cdo.GetFullFolderName(folderUniqueId);
+            return this._ews.GetFullFolderName(folderUniqueId);
         }
 
         public bool GetOOFState()
         {
-            return this._cdo.GetOOFState();
+            return this._ews.GetOOFState();
         }
 
         public string Url
@@ -408,103 +408,102 @@ namespace ZenreTix.MobileMail
 
         public void Initialize(string domain, string dcserver, string userName, string password)
         {
-             this._cdo = new Exch2010Ews(domain, dcserver, userName, password);
-             this._cdo.Url = this._url;
+             this._ews = new Exch2010Ews(domain, dcserver, userName, password);
+             this._ews.Url = this._url;
         }
 
         public bool LoadSettings(string userName)
         {
-            return this._cdo.Initialize(userName);
+            return this._ews.Initialize(userName);
         }
 
         public bool ValidObject()
         {
-            return !(this._cdo == null);
+            return !(this._ews == null);
         }
 
         public AppointmentItem GetAppointment(string uid)
         {
-            return this._cdo.GetAppointment(uid);
+            return this._ews.GetAppointment(uid);
         }
 
         public AppointmentItem GetOthersAppointment(string userName, string uid)
         {
-            return this._cdo.GetOthersAppointment(userName, uid);
+            return this._ews.GetOthersAppointment(userName, uid);
         }
 
         public ContactItem GetContact(string uid, string folderUniqueId)
         {
-            return this._cdo.GetContact(uid);
+            return this._ews.GetContact(uid);
         }
 
         public ContactItem[] FindContactsList(string findText, int findType, int maxCount, bool withEmail, ref bool hasNext)
         {
             hasNext = true;
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.FindContactsList(findText, findType, maxCount, withEmail, ref hasNext).ToArray();
+            return this._ews.FindContactsList(findText, findType, maxCount, withEmail, ref hasNext).ToArray();
         }
 
         public ContactItem[] FindGlobalContactsList(string findText, int findType, int maxCount, bool withEmail, ref bool hasNext)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.FindGlobalContactsList(findText, findType, maxCount, withEmail, ref hasNext)?.ToArray();
+            return this._ews.FindGlobalContactsList(findText, findType, maxCount, withEmail, ref hasNext)?.ToArray();
         }
 
         public LDAPAccountInfo[] FindLdapUserList(string findText, int findType, int maxCount, ref bool hasNext)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.FindLdapUserList(findText, findType, maxCount, ref hasNext)?.ToArray();
+            return this._ews.FindLdapUserList(findText, findType, maxCount, ref hasNext)?.ToArray();
         }
 
         public TaskItem[] GetTaskList(int startPos, int readCount, ref bool hasNext)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.GetTaskList(startPos, readCount, ref hasNext).ToArray();
+            return this._ews.GetTaskList(startPos, readCount, ref hasNext).ToArray();
         }
 
         public TaskItem GetTask(string uid)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.GetTask(uid);
+            return this._ews.GetTask(uid);
         }
 
         public NoteItem[] GetNoteList(int startPos, int readCount, ref bool hasNext)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.GetNoteList(startPos, readCount, ref hasNext).ToArray();
+            return this._ews.GetNoteList(startPos, readCount, ref hasNext).ToArray();
         }
 
         public NoteItem GetNote(string uid)
         {
-            if (this._cdo == null)
+            if (this._ews == null)
             {
                 return null;
             }
-            return this._cdo.GetNote(uid);
+            return this._ews.GetNote(uid);
         }
 
         public AppointmentItem[] GetAppointmentList(DateTime startDate, DateTime endDate, bool bPast, int startPos, int readCount, ref bool hasNext)
         {
-            new List<AppointmentItem>();
-            List<AppointmentItem> list = this._cdo.GetAppointmentList(startDate, endDate, bPast, startPos, readCount, ref hasNext);
+            List<AppointmentItem> list = this._ews.GetAppointmentList(startDate, endDate, bPast, startPos, readCount, ref hasNext);
             if (bPast)
             {
                 list.Sort( Service2010.ComparePastAppointments);
@@ -514,83 +513,81 @@ namespace ZenreTix.MobileMail
 
         public AppointmentItem[] GetOthersAppointmentList(string userName, DateTime startDate, DateTime endDate, bool bPast, int startPos, int readCount, ref bool hasNext)
         {
-            new List<AppointmentItem>();
-            List<AppointmentItem> list = this._cdo.GetOthersAppointmentList(userName, startDate, endDate, bPast, startPos, readCount, ref hasNext);
+            List<AppointmentItem> list = this._ews.GetOthersAppointmentList(userName, startDate, endDate, bPast, startPos, readCount, ref hasNext);
             if (list == null)
             {
                 return null;
             }
             if (bPast)
             {
-                var comparison = new Comparison<AppointmentItem>(ComparePastOthersAppointments);
-                list.Sort(comparison);
+                list.Sort(ComparePastOthersAppointments);
             }
             return list.ToArray();
         }
 
         public int GetMailMessageCount(string folderName, bool bUnreadOnly)
         {
-            return this._cdo.GetMailMessageCount(folderName, bUnreadOnly);
+            return this._ews.GetMailMessageCount(folderName, bUnreadOnly);
         }
 
         public EnvelopeItem[] GetEnvelopes(string folderName, int startPos, int endPos, bool bUnreadOnly)
         {
-            return this._cdo.GetEnvelopes(folderName, startPos, endPos, bUnreadOnly).ToArray();
+            return this._ews.GetEnvelopes(folderName, startPos, endPos, bUnreadOnly).ToArray();
         }
 
         public MessageItem GetMailMessage(string uid, string folderName)
         {
-            return this._cdo.GetMailMessage(uid);
+            return this._ews.GetMailMessage(uid);
         }
 
         public string GetMailNextUniqueID(string uid, string folderName)
         {
-            return this._cdo.GetMailNextUniqueID(uid, folderName);
+            return this._ews.GetMailNextUniqueID(uid, folderName);
         }
 
         public MailAttachmentItem GetMailAttachment(string uid, string folderName, int pos)
         {
-            return this._cdo.GetMailAttachment(uid, folderName, pos);
+            return this._ews.GetMailAttachment(uid, folderName, pos);
         }
 
         public bool ResponseMeetingRequest(string uid, string folderName, string comment, MeetingRequestResponse type)
         {
-            return this._cdo.ResponseMeetingRequest(uid, folderName, comment, type);
+            return this._ews.ResponseMeetingRequest(uid, folderName, comment, type);
         }
 
         public bool SendMail(LDAPAccountInfo account, string toAddress, string ccAddress, string bccAddress, string subject, string textBody, string uniqueId, string folderName)
         {
-            return this._cdo.SendMail(account, toAddress, ccAddress, bccAddress, subject, textBody, uniqueId, folderName);
+            return this._ews.SendMail(account, toAddress, ccAddress, bccAddress, subject, textBody, uniqueId, folderName);
         }
 
         public bool SetSeenFlag(string uid, string folderName, bool flag)
         {
-            return this._cdo.SetSeenFlag(uid, folderName, flag);
+            return this._ews.SetSeenFlag(uid, folderName, flag);
         }
 
         public bool SetSeenFlags(string[] uids, string folderName, bool flag)
         {
-            bool flag2 = true;
-            foreach (string str in uids)
+            bool result = true;
+            foreach (string uid in uids)
             {
-                flag2 &= this._cdo.SetSeenFlag(str, folderName, flag);
+                result &= this._ews.SetSeenFlag(uid, folderName, flag);
             }
-            return flag2;
+            return result;
         }
 
         public bool UpdateNote(NoteItem item)
         {
-            return this._cdo.UpdateNote(item);
+            return this._ews.UpdateNote(item);
         }
 
         public bool UpdateOOFState(bool newState)
         {
-            return this._cdo.UpdateOOFState(newState);
+            return this._ews.UpdateOOFState(newState);
         }
 
         public bool UpdateTask(TaskItem item)
         {
-            return this._cdo.UpdateTask(item);
+            return this._ews.UpdateTask(item);
         }
     }
 

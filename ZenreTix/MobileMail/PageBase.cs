@@ -101,7 +101,6 @@ namespace ZenreTix.MobileMail {
                 _session.UserName,
                 _session.Password);
             LDAPAccountInfo account = iService.GetLdapAccountInfo(userName);
-            iService = null;
             return account.MailboxServer;
         }
 

@@ -136,15 +136,14 @@ namespace ZenreTix.MobileMail
         protected string GetUserMailServer(string userName)
         {
             // LDAPから情報を取得
-            Service2010 bis = new Service2010();
-            bis.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
-            _logger.LogInformation(bis.Url);
-            bis.Initialize(ApplicationUtility.GetConfigDomain(),
+            Service2010 service = new Service2010();
+            service.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
+            _logger.LogInformation(service.Url);
+            service.Initialize(ApplicationUtility.GetConfigDomain(),
                           ApplicationUtility.GetConfigDomainServer(),
                           _session.UserName,
                           _session.Password);
-            LDAPAccountInfo ldapaccount = bis.GetLdapAccountInfo(userName);
-            bis = null;
+            LDAPAccountInfo ldapaccount = service.GetLdapAccountInfo(userName);
             return ldapaccount.MailboxServer;
         }
 
@@ -536,7 +535,7 @@ namespace ZenreTix.MobileMail
         public string TextBody = "";
         public DateTime ReceivedDate = new System.DateTime();
         public string OutlookMessageClass = "";
-        public string Loction = "";
+        public string Location = "";
         public DateTime StartTime = DateTime.MinValue;
         public DateTime EndTime = DateTime.MinValue;
     }

@@ -166,31 +166,31 @@ namespace ZenreTix.MobileMail
         }
 
         private string Encode(
-            string p1,
-            string p2,
+            string userName,
+            string password,
             string mailBoxServer,
-            DateTime p3,
-            string p4,
-            string p5,
-            string p6,
-            int p7,
-            PageTypeEnum p8,
-            int p9,
-            string p10
+            DateTime lastAccess,
+            string uniqueId,
+            string folderName,
+            string otherUserName,
+            int pageNo,
+            PageTypeEnum pageType,
+            int findType,
+            string findText
             )
         {
             string[] param ={
-				p1,
-				p2,
+				userName,
+				password,
 				mailBoxServer,
-				CSoDate(p3).ToString(),
-				p4,
-				p5,
-				p6,
-				p7.ToString(),
-				((int)p8).ToString(),
-				p9.ToString(),
-				p10
+				CSoDate(lastAccess).ToString(),
+				uniqueId,
+				folderName,
+				otherUserName,
+				pageNo.ToString(),
+				((int)pageType).ToString(),
+				findType.ToString(),
+				findText
 			};
             string src = String.Join("\t", param);
             return EncData(src).Replace('+', '-').Replace('/', '*');
