@@ -15,13 +15,11 @@ public partial class Default : ZenreTix.MobileMail.PageBaseS
   /// </summary>
   protected LDAPAccountInfo GetMasterLdapInfo(string name, string password)
   {
-    Service2010 srv2 = new Service2010();
-    srv2.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
-    _logger.LogInformation(srv2.Url);
-    srv2.Initialize(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password);
-    LDAPAccountInfo info = srv2.GetLdapAccountInfo(name);
-    srv2 = null;
-    return info;
+    Service2010 service = new Service2010();
+    service.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
+    _logger.LogInformation(service.Url);
+    service.Initialize(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password);
+    return service.GetLdapAccountInfo(name);
   }
  
   protected void login(out string errorMessage)
@@ -45,19 +43,18 @@ public partial class Default : ZenreTix.MobileMail.PageBaseS
 
     if (infoMaster != null)
     {
-      Service2010 srv2 = new Service2010();
+      Service2010 service = new Service2010();
       
-      srv2.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
-      _logger.LogInformation(srv2.Url);
-      srv2.Initialize(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password);
-      srv2.LoadSettings(name);
+      service.Url = ApplicationUtility.GetServiceUrl(ApplicationUtility.GetMasterServer());
+      _logger.LogInformation(service.Url);
+      service.Initialize(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password);
+      service.LoadSettings(name);
       // A failed LoginCheck clears infoMaster so both failure paths share the one error message
       // below and give no hint which check failed.
-      if (!srv2.LoginCheck(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password))
+      if (!service.LoginCheck(ApplicationUtility.GetConfigDomain(), ApplicationUtility.GetConfigDomainServer(), name, password))
       {
         infoMaster = null;
       }
-      srv2 = null;
     }
 
     if (infoMaster == null)
@@ -211,7 +208,7 @@ public partial class Default : ZenreTix.MobileMail.PageBaseS
 
     str.Append("<footer>");
     str.Append("<div class=\"body\">");
-    str.Append(string.Format("<p>(C)2012 Smart Biz {0}</p>","v1.1.0"));
+    str.Append(string.Format("<p>(C)2012 Smart Biz {0}</p>", _version));
     str.Append("</div>");
     str.Append("</footer>");
 

@@ -24,13 +24,13 @@ public partial class FindRecip : ZenreTix.MobileMail.PageBaseS
 		{
 			int cmd = GetFormInt("cmd");
 
-			// Only cmd 2 (personal contacts) and cmd 3 (global contacts) run a search. Any other
+			// Only CMD_FIND (personal contacts) and CMD_FINDG (global contacts) run a search. Any other
 			// post just redraws the form, with the search field set to 1 and empty search text.
-			if ((cmd == 2) || (cmd == 3))
+			if ((cmd == CMD_FIND) || (cmd == CMD_FINDG))
 			{
 				findType = GetFormInt("DDSelItem");
 				findText = GetFormString("TextFind");
-				LiteralList.Text = GenList(findType, findText, (cmd == 3));
+				LiteralList.Text = GenList(findType, findText, (cmd == CMD_FINDG));
 			}
 		}
 
@@ -189,9 +189,9 @@ public partial class FindRecip : ZenreTix.MobileMail.PageBaseS
 
 		sb.Append("<div class=\"button\">");
 		sb.Append("<div class=\"buttonAction\">");
-		// The number passed to onAct becomes the cmd value that Page_Load checks: 2 searches
-		// personal contacts and 3 searches global contacts.
-		sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), 2));
+		// The number passed to onAct becomes the cmd value that Page_Load checks: CMD_FIND
+		// searches personal contacts and CMD_FINDG searches global contacts.
+		sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">連絡先から検索</a></p>", GetQueryParamString(), CMD_FIND));
 		sb.Append("</div>");
 		sb.Append("</div>");
 
@@ -200,7 +200,7 @@ public partial class FindRecip : ZenreTix.MobileMail.PageBaseS
 
 		sb.Append("<div class=\"button\">");
 		sb.Append("<div class=\"buttonAction\">");
-		sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), 3));
+		sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('FindRecip.aspx{0}',{1})\">グローバル連絡帳から検索</a></p>", GetQueryParamString(), CMD_FINDG));
 		sb.Append("</div>");
 		sb.Append("</div>");
 

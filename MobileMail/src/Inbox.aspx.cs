@@ -66,17 +66,17 @@ public partial class Inbox : PageBaseS
             // 選択ID取得
             string[] unique_ids = this.GetSelectedMailId();
             // 既読
-            if (cmd == 8)
+            if (cmd == CMD_SEEN)
             {
                 _srv.SetSeenFlags(unique_ids,_session.FolderName, true);
             }
             // 未読
-            else if (cmd == 9)
+            else if (cmd == CMD_UNSEEN)
             {
                 _srv.SetSeenFlags(unique_ids, _session.FolderName, false);
             }
             // 削除
-            else if (cmd == 5)
+            else if (cmd == CMD_DELETE)
             {
                 _srv.DeleteMailMessages(unique_ids, _session.FolderName);
             }
@@ -247,7 +247,7 @@ public partial class Inbox : PageBaseS
 
         // 表示の最大件数(値がRangeを超える場合は繰り下げ)
         int from_msg_num = _messageCount - _session.PageNo * _pageSize;
-        for (; from_msg_num <= 0 && _session.PageNo > 0; )
+        while (from_msg_num <= 0 && _session.PageNo > 0)
         {
             // カレントページを下げ
             _session.PageNo--;

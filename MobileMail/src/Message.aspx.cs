@@ -178,7 +178,6 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
         bool bRms = false;
         if (msg != null)
         {
-            string subject = msg.Subject;
             string body = msg.TextBody;
             if (!msg.IsCalendarMessage)
             {
@@ -213,16 +212,12 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
                 if (msg.Attachments.Length > 0 && !bRms)
                 {
-                    int index = 1;
-
                     StringBuilder sbAttachments = new StringBuilder();
                     foreach (ZenreTix.MobileMail.MailAttachmentItem attachment in msg.Attachments)
                     {
                         sbAttachments.Append("<div class=\"row\">");
                         sbAttachments.Append(Server.HtmlEncode(attachment.FileName));
                         sbAttachments.Append("</div>");
-
-                        index++;
                     }
 
                     sb.Append("<div class=\"frow\">");
@@ -388,7 +383,7 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"btnCmd\">");
-        sb.Append(string.Format("<p class=\"btn\">"));
+        sb.Append("<p class=\"btn\">");
         sb.Append(string.Format("<a href=\"SendMail.aspx?p={0}&rpy=1&q=1\">", UrlFullParameter));
         sb.Append("引用返信</a></p>");
         sb.Append("</div>");
@@ -396,7 +391,7 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
 
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"btnCmd\">");
-        sb.Append(string.Format("<p class=\"btn\">"));
+        sb.Append("<p class=\"btn\">");
         sb.Append(string.Format("<a href=\"SendMail.aspx?p={0}&rpya=1&q=1\">", UrlFullParameter));
         sb.Append("全員に引用返信</a></p>");
         sb.Append("</div>");
@@ -418,15 +413,15 @@ public class Message : ZenreTix.MobileMail.PageBaseS, System.Web.SessionState.IR
         return sb.ToString();
     }
 
-    private string GetAddressRecipient(ZenreTix.MobileMail.MailAddressItem addresses)
+    private string GetAddressRecipient(ZenreTix.MobileMail.MailAddressItem address)
     {
-        if (addresses.Name != string.Empty)
+        if (address.Name != string.Empty)
         {
-            return addresses.Name;
+            return address.Name;
         }
         else
         {
-            return addresses.EmailAddress;
+            return address.EmailAddress;
         }
     }
 

@@ -74,11 +74,11 @@ public class SendMail : PageBaseS, IRequiresSessionState
             setFormData(mail);
             int command = GetFormInt("cmd");
             // Any other command value just re-renders the form with the posted data.
-            if (command == 6)
+            if (command == CMD_SHOWCCBCC)
             {
                 mail.isShowCC = true;
             }
-            else if (command == 7)
+            else if (command == CMD_SEND)
             {
                 mailSend(mail);
             }
@@ -127,9 +127,9 @@ public class SendMail : PageBaseS, IRequiresSessionState
             sb.Append("<div class=\"data\">");
             sb.Append("<div class=\"button\">");
             sb.Append("<div class=\"buttonAuto\">");
-            // The current query string is reposted with command 6, so the page keeps its fwd and
+            // The current query string is reposted with CMD_SHOWCCBCC, so the page keeps its fwd and
             // rpy parameters after the post.
-            sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendMail.aspx{0}',{1})\">CC,BCCを追加</a></p>", GetQueryParamString(), 6));
+            sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendMail.aspx{0}',{1})\">CC,BCCを追加</a></p>", GetQueryParamString(), CMD_SHOWCCBCC));
             sb.Append("</div>");
             sb.Append("</div>");
             sb.Append("</div>");
@@ -195,7 +195,7 @@ public class SendMail : PageBaseS, IRequiresSessionState
         sb.Append("<div class=\"body\">");
         sb.Append("<div class=\"button\">");
         sb.Append("<div class=\"buttonCmd\">");
-        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendMail.aspx{0}',{1})\">送信</a></p>", GetQueryParamString(), 7));
+        sb.Append(string.Format("<p class=\"btn\"><a href=\"javascript:onAct('SendMail.aspx{0}',{1})\">送信</a></p>", GetQueryParamString(), CMD_SEND));
         sb.Append("</div>");
         sb.Append("</div>");
         sb.Append("<div class=\"sep\">");

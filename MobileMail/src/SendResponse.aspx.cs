@@ -68,7 +68,7 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
     str.Append("<div class=\"datap\">");
     // The posted choice is fed back so a redrawn form keeps the selected response; with no post it
     // reads as 0 and the first option is selected.
-    str.Append(GenResponeList(GetFormInt("DDtype")));
+    str.Append(GenResponseList(GetFormInt("DDtype")));
     str.Append("</div>");
     str.Append("</div>");
 
@@ -128,14 +128,13 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
     {
       LDAPAccountInfo info = _srv.GetLdapAccountInfo(_session.UserName);
 
-      bool errCheck = false;
       string message = GetFormString("bdy").Trim(); 
 
       //会議出席依頼
       int type = GetFormInt("DDtype");
       // The posted number is cast straight to MeetingRequestResponse; the list below offers 0, 1
       // and 2 for accept, tentative and decline.
-      if (!errCheck && !_srv.ResponseMeetingRequest(_session.UniqueId, _session.FolderName, message, (MeetingRequestResponse)type))
+      if (!_srv.ResponseMeetingRequest(_session.UniqueId, _session.FolderName, message, (MeetingRequestResponse)type))
       {
         // On failure the method returns before any redirect, so the page redraws with the error
         // and the user's entries kept.
@@ -156,7 +155,7 @@ public partial class SendResponse : ZenreTix.MobileMail.PageBaseS
   /// <summary>
   /// Option values must stay in step with the MeetingRequestResponse cast in mailSend.
   /// </summary>
-  protected string GenResponeList(int status)
+  protected string GenResponseList(int status)
   {
     StringBuilder str = new StringBuilder();
 
